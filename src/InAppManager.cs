@@ -2,6 +2,7 @@ using System;
 using System.Collections;
 using System.Linq;
 using ELBELIA;
+using HM;
 using UnityEngine;
 using UnityEngine.Purchasing;
 using UnityEngine.SceneManagement;
@@ -247,6 +248,7 @@ public class InAppManager : MonoBehaviour, IStoreListener
 
         return null;
 #elif UNITY_ANDROID
+        _sp.SubscriptionActive = _controller.products.all.Any(p => p.definition.id.StartsWith(kSubscrPrefix) && p.hasReceipt);
         return null;
 #else
                 return null;

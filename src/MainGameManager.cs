@@ -2,7 +2,6 @@ using System;
 using System.Collections;
 using System.Collections.Generic;
 using DG.Tweening;
-using Facebook.Unity;
 using ELBELIA;
 using SimpleJSON;
 using TMPro;
@@ -558,7 +557,7 @@ public class MainGameManager : MonoBehaviour
 			}
 		}
 
-	    _uiController.ShowEndGameNode(color);
+	    _uiController.ShowEndGameNode(color, false);
 		_uiController.ShowUI();
     }
 

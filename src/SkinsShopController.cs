@@ -82,7 +82,7 @@ public class SkinsShopController : MonoBehaviour
 	{
 		// Guards against a press while a non-coin character is selected; the button should only be
 		// shown for coin characters.
-		if (this._sp.chars[this._selectedUnitGlobalIndex].howToGet != StatePersister.HowToGet.Coins)
+		if (this._sp.chars[this._selectedUnitGlobalIndex].howToGet != StatePersister.HowToGet.ForCoins)
 		{
 			return;
 		}
@@ -166,7 +166,7 @@ public class SkinsShopController : MonoBehaviour
 				this._charUnitsBlock0[i].DisableKlichnik();
 				// Badges for affordable characters only appear on page 0 and only when asked for;
 				// every other refresh clears them.
-				if (markAvailableForCoins && !this._charUnitsBlock0[i].Opened && this._sp.chars[globalIndex].howToGet == StatePersister.HowToGet.Coins && !this._sp.chars[globalIndex].openedFromStart)
+				if (markAvailableForCoins && !this._charUnitsBlock0[i].Opened && this._sp.chars[globalIndex].howToGet == StatePersister.HowToGet.ForCoins && !this._sp.chars[globalIndex].openedFromStart)
 				{
 					int num = (this._sp.chars[globalIndex].priceTier == StatePersister.PriceTier.LowPrice) ? this._sp.LowPriceTier : this._sp.HighPriceTier;
 					if (this._sp.TotalCoins >= num)
@@ -238,7 +238,7 @@ public class SkinsShopController : MonoBehaviour
 			this._selectButton.SetActive(true);
 			return;
 		}
-		if (charInfo.howToGet == StatePersister.HowToGet.Coins)
+		if (charInfo.howToGet == StatePersister.HowToGet.ForCoins)
 		{
 			this._buyButton.SetActive(true);
 			int num = (this._sp.chars[this._selectedUnitGlobalIndex].priceTier == StatePersister.PriceTier.HighPrice) ? this._sp.HighPriceTier : this._sp.LowPriceTier;

@@ -55,7 +55,7 @@ public class SoundManager : MonoBehaviour {
     }
 
     void Update() {
-        if (_statePersister.gameState == StatePersister.GameState.Lobby) {
+        if (_statePersister.gameState == Constants.GameState.GameStartScreen) {
             // The countdown starts at zero, so the first roar plays on the first lobby frame; it
             // only runs while in the lobby and pauses elsewhere.
             _timeToEvilSound -= Time.deltaTime;

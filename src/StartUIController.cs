@@ -3,6 +3,7 @@ using System.Collections;
 using System.IO;
 using DG.Tweening;
 using HM;
+using ELBELIA;
 using TMPro;
 using UnityEngine;
 using UnityEngine.UI;
@@ -882,7 +883,7 @@ public class StartUIController : MonoBehaviour
                 : _sp.HighPriceTier;
             if (coinsNumber >= coinsNeded
                 && !_sp.IfCharOpened(_sp.chars[i].name)
-                && _sp.chars[i].howToGet == StatePersister.HowToGet.Coins
+                && _sp.chars[i].howToGet == StatePersister.HowToGet.ForCoins
                 && !_sp.chars[i].openedFromStart)
             {
                 result = true;

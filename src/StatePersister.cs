@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using UnityEngine;
 using HM;
+using ELBELIA;
 using SecPlayerPrefs;
 /// <summary>
 /// Persistent owner of saved player state and remote tuning values; it survives scene loads and
@@ -883,7 +884,7 @@ public class StatePersister : MonoBehaviour {
         for (int i = 0; i < notificationHours.Length; i++)
         {
             double fireTime = (DateTime.Now.AddHours(notificationHours[i]) - DateTime.Now).TotalSeconds;
-            ScheduleLocalNotification(Constants.kReturnPhrases[UnityEngine.Random.Range(0, Constants.kChestPhrases.Length)], fireTime);
+            ScheduleLocalNotification(Constants.kReturnPhrases[UnityEngine.Random.Range(0, Constants.kReturnPhrases.Length)], fireTime);
         }
     }
 
