@@ -1,0 +1,95 @@
+// Stand-in for the SecPlayerPrefs plug-in (encrypted player preferences), a real replacement
+// without encryption: values live in a JSON file under Application.persistentDataPath, written on Save.
+using System.Collections.Generic;
+using System.Globalization;
+using System.IO;
+using System.Text.Json;
+using UnityEngine;
+
+namespace SecPlayerPrefs
+{
+    public static class SecurePlayerPrefs
+    {
+        private const string kFileName = "secure-prefs.json";
+
+        private static Dictionary<string, string> _values;
+        private static string _loadedFrom;
+
+        // A restart (EngineHost.Reset) drops the unsaved values.
+        static SecurePlayerPrefs()
+        {
+            EngineHost.OnReset += () => _values = null;
+        }
+
+        public static bool HasKey(string key)
+        {
+            return Values().ContainsKey(key);
+        }
+
+        public static void DeleteKey(string key)
+        {
+            Values().Remove(key);
+        }
+
+        public static void DeleteAll()
+        {
+            Values().Clear();
+        }
+
+        public static bool GetBool(string key, bool defaultValue = false)
+        {
+            return GetInt(key, defaultValue ? 1 : 0) != 0;
+        }
+
+        public static void SetBool(string key, bool value)
+        {
+            SetInt(key, value ? 1 : 0);
+        }
+
+        public static int GetInt(string key, int defaultValue = 0)
+        {
+            string text;
+            int value;
+            return Values().TryGetValue(key, out text) && int.TryParse(text, NumberStyles.Integer, CultureInfo.InvariantCulture, out value)
+                ? value
+                : defaultValue;
+        }
+
+        public static void SetInt(string key, int value)
+        {
+            Values()[key] = value.ToString(CultureInfo.InvariantCulture);
+        }
+
+        public static string GetString(string key, string defaultValue = "")
+        {
+            string text;
+            return Values().TryGetValue(key, out text) ? text : defaultValue;
+        }
+
+        public static void SetString(string key, string value)
+        {
+            Values()[key] = value ?? string.Empty;
+        }
+
+        public static void Save()
+        {
+            Values();
+            Directory.CreateDirectory(Path.GetDirectoryName(_loadedFrom));
+            File.WriteAllText(_loadedFrom, JsonSerializer.Serialize(_values));
+        }
+
+        // Loaded on first use, after a restart, and again when persistentDataPath points elsewhere.
+        private static Dictionary<string, string> Values()
+        {
+            string path = Path.Combine(Application.persistentDataPath, kFileName);
+            if (_values == null || path != _loadedFrom)
+            {
+                _loadedFrom = path;
+                _values = File.Exists(path)
+                    ? JsonSerializer.Deserialize<Dictionary<string, string>>(File.ReadAllText(path))
+                    : new Dictionary<string, string>();
+            }
+            return _values;
+        }
+    }
+}
