@@ -1,0 +1,202 @@
+// The start, playing the host's part: opens the boot scene (which loads the game scene), runs
+// frames of 1/60 s and reads commands, one a line, from standard input until its end. What the
+// game logs and what the stand-ins print goes to standard output.
+using System;
+using System.Collections;
+using System.Globalization;
+using System.Linq;
+using System.Reflection;
+using System.Text.RegularExpressions;
+using SecPlayerPrefs;
+using UnityEngine;
+
+public static class Program
+{
+    private const float FrameTime = 1f / 60f;
+    private static readonly Regex _word = new Regex("\"([^\"]*)\"|(\\S+)");
+    private static readonly Regex _tag = new Regex("<[^<>]*>");
+
+    public static void Main(string[] args)
+    {
+        // The data folder: the first argument, else GAME_DATA_PATH, else ./data (the engine's choice).
+        int frames = Scenes.Launch(args.Length > 0 ? args[0] : null);
+        Console.WriteLine("start: game scene after " + frames + " frames");
+
+        string line;
+        while ((line = Console.ReadLine()) != null)
+        {
+            string[] words = _word.Matches(line).Select(m => m.Groups[1].Success ? m.Groups[1].Value : m.Groups[2].Value).ToArray();
+            if (words.Length == 0 || words[0].StartsWith("#"))
+            {
+                continue;
+            }
+            if (Console.IsInputRedirected)
+            {
+                Console.WriteLine("> " + line.Trim());
+            }
+            try
+            {
+                Run(words[0], words.Skip(1).ToArray());
+            }
+            catch (Exception e)
+            {
+                Exception inner = e is TargetInvocationException && e.InnerException != null ? e.InnerException : e;
+                Console.WriteLine("error: " + inner.GetType().Name + ": " + inner.Message);
+            }
+        }
+        // The end of the input quits the game, and the engine writes the player preferences then.
+        SecurePlayerPrefs.Save();
+    }
+
+    private static void Run(string command, string[] args)
+    {
+        switch (command)
+        {
+            case "frames":
+                EngineHost.RunFrames(int.Parse(args[0]), FrameTime);
+                return;
+            case "tap":
+                EngineHost.Touch(args.Length >= 2
+                    ? new Vector2(float.Parse(args[0], CultureInfo.InvariantCulture), float.Parse(args[1], CultureInfo.InvariantCulture))
+                    : new Vector2(Screen.width / 2f, Screen.height / 2f));
+                EngineHost.RunFrame(FrameTime);
+                return;
+            case "pause":
+            case "resume":
+                EngineHost.Broadcast("OnApplicationPause", command == "pause");
+                return;
+            case "show":
+                foreach ((GameObject go, string text) in Scenes.Texts().Where(t => !string.IsNullOrEmpty(t.Text)))
+                {
+                    Console.WriteLine("  " + go.name + ": " + _tag.Replace(text, "").Replace("\n", " / "));
+                }
+                return;
+        }
+        Member(command, args);
+    }
+
+    // [Object/]Type.member[.member...] [args]: calls a method, or prints (with args, sets) a field
+    // or property, of the scene's component of that type (or of the type itself when static).
+    private static void Member(string command, string[] args)
+    {
+        int slash = command.LastIndexOf('/');
+        string path = slash < 0 ? null : command.Substring(0, slash);
+        string[] names = command.Substring(slash + 1).Split('.');
+        if (names.Length < 2)
+        {
+            throw new ArgumentException("unknown command (frames N, tap [x y], pause, resume, show, Type.Method [args], Type.member)");
+        }
+        Type type = new[] { typeof(MainGameManager).Assembly, typeof(GameObject).Assembly }.SelectMany(a => a.GetTypes())
+            .OrderBy(t => t.IsNested).FirstOrDefault(t => t.Name == names[0]) ?? throw new ArgumentException("no type " + names[0]);
+        object target = null;
+        if (type == typeof(GameObject) || typeof(Component).IsAssignableFrom(type))
+        {
+            target = (type == typeof(GameObject) ? (object)Scenes.Find(path ?? "") : Scenes.Get(type, path))
+                ?? throw new ArgumentException("no " + type.Name + " in the scene" + (path == null ? "" : " on " + path));
+        }
+        for (int i = 1; i < names.Length - 1; i++)
+        {
+            target = Value(target, type, names[i], null);
+            type = target?.GetType() ?? throw new ArgumentException(names[i] + " is null");
+        }
+        string name = names[names.Length - 1];
+        MethodInfo[] methods = type.GetMethods(BindingFlags.Public | BindingFlags.Instance | BindingFlags.Static)
+            .Where(m => m.Name == name).ToArray();
+        if (methods.Length == 0)
+        {
+            object value = Value(target, type, name, args);
+            Console.WriteLine(command + " = " + Format(value));
+            return;
+        }
+        foreach (MethodInfo method in methods)
+        {
+            ParameterInfo[] parameters = method.GetParameters();
+            if (args.Length > parameters.Length || parameters.Skip(args.Length).Any(p => !p.IsOptional))
+            {
+                continue;
+            }
+            object[] values = new object[parameters.Length];
+            bool ok = true;
+            for (int i = 0; i < parameters.Length && ok; i++)
+            {
+                values[i] = parameters[i].DefaultValue;
+                ok = i >= args.Length || TryConvert(args[i], parameters[i].ParameterType, out values[i]);
+            }
+            if (ok)
+            {
+                object result = method.Invoke(method.IsStatic ? null : target, values);
+                if (method.ReturnType != typeof(void) && !(result is IEnumerator))
+                {
+                    Console.WriteLine(command + " = " + Format(result));
+                }
+                return;
+            }
+        }
+        throw new ArgumentException("no " + type.Name + "." + name + " takes (" + string.Join(", ", args) + ")");
+    }
+
+    // A public field's or property's value; with one argument it is set first.
+    private static object Value(object target, Type type, string name, string[] args)
+    {
+        const BindingFlags flags = BindingFlags.Public | BindingFlags.Instance | BindingFlags.Static;
+        FieldInfo field = type.GetField(name, flags);
+        PropertyInfo property = field == null ? type.GetProperty(name, flags) : null;
+        if (field == null && property == null)
+        {
+            throw new ArgumentException("no public " + type.Name + "." + name);
+        }
+        Type valueType = field?.FieldType ?? property.PropertyType;
+        if (args != null && args.Length > 0)
+        {
+            if (!TryConvert(args[0], valueType, out object value))
+            {
+                throw new ArgumentException("not a " + valueType.Name + ": " + args[0]);
+            }
+            if (field != null)
+            {
+                field.SetValue(target, value);
+            }
+            else
+            {
+                property.SetValue(target, value);
+            }
+        }
+        return field != null ? field.GetValue(target) : property.GetValue(target);
+    }
+
+    // An argument as the parameter's type: int, float, bool, string, enum, or an object's name
+    // (a GameObject, or its component of the parameter's type).
+    private static bool TryConvert(string text, Type type, out object value)
+    {
+        CultureInfo c = CultureInfo.InvariantCulture;
+        value = null;
+        try
+        {
+            if (type == typeof(string)) value = text;
+            else if (type == typeof(int)) value = int.Parse(text, c);
+            else if (type == typeof(long)) value = long.Parse(text, c);
+            else if (type == typeof(float)) value = float.Parse(text, c);
+            else if (type == typeof(double)) value = double.Parse(text, c);
+            else if (type == typeof(bool)) value = bool.Parse(text);
+            else if (type.IsEnum) value = Enum.Parse(type, text, true);
+            else if (type == typeof(GameObject)) value = Scenes.Find(text);
+            else if (typeof(Component).IsAssignableFrom(type)) value = Scenes.Get(type, text);
+        }
+        catch (FormatException)
+        {
+        }
+        catch (ArgumentException)
+        {
+        }
+        return value != null;
+    }
+
+    private static string Format(object value)
+    {
+        if (value is IEnumerable items && !(value is string))
+        {
+            return "[" + string.Join(", ", items.Cast<object>().Select(Format)) + "]";
+        }
+        return value is UnityEngine.Object o && o != null ? o.name : Convert.ToString(value, CultureInfo.InvariantCulture) ?? "null";
+    }
+}
