@@ -15,10 +15,18 @@ namespace SecPlayerPrefs
         private static Dictionary<string, string> _values;
         private static string _loadedFrom;
 
-        // A restart (EngineHost.Reset) drops the unsaved values.
+        // Quitting (EngineHost.Reset) saves, as player prefs are saved when the app quits; the next
+        // use loads them again.
         static SecurePlayerPrefs()
         {
-            EngineHost.OnReset += () => _values = null;
+            EngineHost.OnReset += () =>
+            {
+                if (_values != null)
+                {
+                    Save();
+                    _values = null;
+                }
+            };
         }
 
         public static bool HasKey(string key)

@@ -44,13 +44,17 @@ namespace UnityEngine.Purchasing
 
         public ConfigurationBuilder AddProduct(string id, ProductType type)
         {
-            _products.Add(new ProductDefinition(id));
+            _products.Add(new ProductDefinition(id, type));
             return this;
         }
     }
 
     public static class UnityPurchasing
     {
+        // Receipts of the non-consumables and subscriptions paid for, by data folder (the device's
+        // account): the store hands them back at every start, as an owned item keeps its receipt.
+        internal static readonly Dictionary<string, Product> Owned = new Dictionary<string, Product>();
+
         // Prices are fixed plain values: there is no store account to fetch them from.
         public const decimal FixedPrice = 0.99m;
         public const string FixedCurrency = "USD";
@@ -58,7 +62,14 @@ namespace UnityEngine.Purchasing
         public static void Initialize(IStoreListener listener, ConfigurationBuilder builder)
         {
             var store = new StubStore(listener, builder.Products.Select(d =>
-                new Product(d, new ProductMetadata(FixedPrice, FixedCurrency))));
+            {
+                var product = new Product(d, new ProductMetadata(FixedPrice, FixedCurrency));
+                if (Owned.TryGetValue(Application.persistentDataPath + "|" + d.id, out Product owned))
+                {
+                    (product.receipt, product.transactionID) = (owned.receipt, owned.transactionID);
+                }
+                return product;
+            }));
             Debug.Log("Store: initialized with " + builder.Products.Count() + " products");
             listener.OnInitialized(store, store);
         }
@@ -114,6 +125,10 @@ namespace UnityEngine.Purchasing
                 { "TransactionID", orderId },
                 { "Payload", payload }
             }, _json);
+            if (product.definition.type != ProductType.Consumable)
+            {
+                UnityPurchasing.Owned[Application.persistentDataPath + "|" + product.definition.id] = product;
+            }
             Debug.Log("Store: purchase of " + product.definition.id + " paid, order " + orderId);
             _listener.ProcessPurchase(new PurchaseEventArgs(product));
         }

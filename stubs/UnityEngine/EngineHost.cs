@@ -56,10 +56,18 @@ namespace UnityEngine
             }
         }
 
-        /// <summary>A fresh world: every object dropped without messages; coroutines, invokes, destroys,
-        /// time, input, trigger contacts, logged exceptions and Application's URL/reachability reset.</summary>
+        /// <summary>A fresh world: the app quits (OnDisable, then OnDestroy, as Unity sends on quitting),
+        /// every object is dropped; coroutines, invokes, destroys, time, input, trigger contacts, logged
+        /// exceptions and Application's URL/reachability reset.</summary>
         public static void Reset()
         {
+            foreach (GameObject go in _objects.ToArray())
+            {
+                if (go.transform.parent == null)
+                {
+                    DestroyNow(go);
+                }
+            }
             foreach (GameObject go in _objects)
             {
                 go._destroyed = true;
