@@ -28,11 +28,6 @@ public class ImageAnimScript : MonoBehaviour
 	{
 		animSpeedWait = new WaitForSeconds(animSpeed);
 		animDelayWait = new WaitForSeconds(animDelay);
-		
-		if (autoPlay)
-		{
-			PlayAnim();
-		}
 	}
 	
 
@@ -66,8 +61,6 @@ public class ImageAnimScript : MonoBehaviour
 			spriteIndex = Random.Range(0, spritesCount - 2);
 		}
 		
-		// Start and OnEnable both call this on the first activation, so two coroutines can run at
-		// once.
 		StartCoroutine(AnimRoutine());
 	}
 	

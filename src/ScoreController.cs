@@ -26,9 +26,9 @@ public class ScoreController : MonoBehaviour
 		{
 			int oldScore = _score;
 			_score = value; 
-			// Setting the same value still redraws the text, which lets ResetScore refresh a
-			// display already at zero; a lower new value leaves the old text in place.
-			if(oldScore == _score)
+			// Setting the same or a lower value redraws the text without a pulse, which lets
+			// ResetScore refresh the display.
+			if(oldScore >= _score)
 			{
 				UpdateScore();
 			}
