@@ -1,6 +1,7 @@
 // Jobs 5 to 9 (skins shop, free gift, coins shop, membership, rewarded video) through the start's
 // scenes, then the rules they rest on. Button methods are called as a click on the button would.
 using System;
+using System.Reflection;
 using ELBELIA;
 using UnityEngine;
 using UnityEngine.Purchasing;
@@ -9,18 +10,20 @@ using Xunit;
 
 public class ShopTests : GameWorld
 {
-    private const string CoinsS = "com.ralnolor.ssp.iap.coins1", CoinsM = "com.ralnolor.ssp.iap.coins2",
-        CoinsL = "com.ralnolor.ssp.iap.coins3", RemoveAds = "com.ralnolor.ssp.iap.rad";
+    // Names of InAppManager's product id constants.
+    private const string CoinsS = "kCoinsIAPProductID_S", CoinsM = "kCoinsIAPProductID_M",
+        CoinsL = "kCoinsIAPProductID_L", RemoveAds = "kRemoveAdsProductID", Week = nameof(InAppManager.kSubscrWEEKIAPProductID);
 
     private static SkinsShopController Shop => Scenes.Get<SkinsShopController>();
     private static ChestNodeController Chest => Scenes.Get<ChestNodeController>();
     private static DiamondMembershipController Member => Scenes.Get<DiamondMembershipController>();
     private static InAppManager Iap => Toolbox.Instance.inAppManager;
 
-    // The store's product, as InAppManager holds it.
-    private static Product StoreProduct(string id)
+    // The store's product, as InAppManager holds it, by the name of InAppManager's id constant.
+    private static Product StoreProduct(string idConstant)
     {
-        return ((IStoreController)Scenes.GetField(Iap, "_controller")).products.WithID(id);
+        FieldInfo id = typeof(InAppManager).GetField(idConstant, BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.Static);
+        return ((IStoreController)Scenes.GetField(Iap, "_controller")).products.WithID((string)id.GetValue(null));
     }
 
     // Presses the shop unit at a slot (Unit0 Random, Unit1 Diver, Unit2 Surfer, Unit3 Captain,
@@ -51,7 +54,7 @@ public class ShopTests : GameWorld
         Member.BuyWeeekPressed();
         Assert.True(Shows("ConnectingNode"));
         FramesUntil(() => !Shows("ConnectingNode"), 2);
-        Product week = StoreProduct(InAppManager.kSubscrWEEKIAPProductID);
+        Product week = StoreProduct(Week);
         Assert.True(week.hasReceipt);
         Assert.False(Sp.SubscriptionActive);
         Iap.OnVerifySuccess(week);
@@ -260,7 +263,7 @@ public class ShopTests : GameWorld
         FramesUntil(() => !Shows("ConnectingNode"), 2);
         Assert.Equal(0, Sp.TotalCoins);
 
-        Iap.OnVerifySuccess(StoreProduct(InAppManager.kSubscrWEEKIAPProductID));
+        Iap.OnVerifySuccess(StoreProduct(Week));
         Assert.True(Sp.SubscriptionActive);
         Assert.Equal(500, Sp.TotalCoins);
         Assert.False(Shows("MembershipPopup"));

@@ -116,7 +116,7 @@ public class StartTests : GameWorld
         Ui.ShareButtonPressed();
 
         Assert.Equal(new byte[] { 0xFF, 0xD8 }, File.ReadAllBytes(path).Take(2));
-        Assert.Equal("I've got 7 score in Splish Splash Pong, can you beat it? #splishsplashpong", NativeShare.LastShare.Body);
+        Assert.Equal(string.Format(Sp.ShareString, 7), NativeShare.LastShare.Body);
         Assert.Equal(path, NativeShare.LastShare.FilePath);
         Assert.False(ELBELIA.AdsManager.Instance.BannerShowing);
 
@@ -125,7 +125,7 @@ public class StartTests : GameWorld
         Ui.ShareButtonPressed();
 
         Assert.Equal(new byte[] { 1 }, File.ReadAllBytes(path));
-        Assert.StartsWith("I've got 9 score", NativeShare.LastShare.Body);
+        Assert.Equal(string.Format(Sp.ShareString, 9), NativeShare.LastShare.Body);
     }
 
     [Fact]
