@@ -92,7 +92,6 @@ namespace UnityEngine
 
         public bool GetBool(string name) => _bools.Contains(StringToHash(name));
         public void SetInteger(string name, int value) => _ints[StringToHash(name)] = value;
-        public int GetInteger(string name) => _ints.TryGetValue(StringToHash(name), out int v) ? v : 0;
 
         /// <summary>For tests: whether the trigger is set (and not reset since).</summary>
         public bool GetTrigger(string name) => _triggers.Contains(StringToHash(name));

@@ -14,8 +14,6 @@ namespace UnityEngine.Events
     {
         private List<Delegate> _listeners = new List<Delegate>();
 
-        public void RemoveAllListeners() => _listeners.Clear();
-
         protected void Add(Delegate listener)
         {
             if (listener != null)

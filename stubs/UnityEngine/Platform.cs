@@ -109,7 +109,6 @@ namespace UnityEngine
         public static bool isDebugBuild => true;
 
         public static void Log(object message) => Console.Out.WriteLine(message ?? "Null");
-        public static void LogWarning(object message) => Log("Warning: " + message);
         public static void LogError(object message) => Log("Error: " + message);
 
         /// <summary>Nothing: the renderer is not rebuilt.</summary>

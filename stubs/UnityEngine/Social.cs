@@ -21,9 +21,7 @@ namespace UnityEngine
 
         public static LocalUser localUser { get; private set; } = new LocalUser();
 
-        // Test hook: the boards scores were reported to, and their scores in report order.
-        public static IEnumerable<string> ReportedBoards => _scores.Keys;
-
+        // Test hook: the scores reported to a board, in report order.
         public static IReadOnlyList<long> ReportedScores(string boardId)
         {
             List<long> scores;

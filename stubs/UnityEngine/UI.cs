@@ -103,7 +103,6 @@ namespace UnityEngine.UI
 
     public class HorizontalLayoutGroup : UIBehaviour
     {
-        public float spacing { get; set; }
     }
 
     public class CanvasScaler : UIBehaviour
