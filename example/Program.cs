@@ -7,7 +7,6 @@ using System.Globalization;
 using System.Linq;
 using System.Reflection;
 using System.Text.RegularExpressions;
-using SecPlayerPrefs;
 using UnityEngine;
 
 public static class Program
@@ -44,8 +43,8 @@ public static class Program
                 Console.WriteLine("error: " + inner.GetType().Name + ": " + inner.Message);
             }
         }
-        // The end of the input quits the game, and the engine writes the player preferences then.
-        SecurePlayerPrefs.Save();
+        // The end of the input quits the game (OnDisable, OnDestroy; the player preferences are saved).
+        EngineHost.Reset();
     }
 
     private static void Run(string command, string[] args)
