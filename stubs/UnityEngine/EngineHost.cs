@@ -29,7 +29,6 @@ namespace UnityEngine
         private static HashSet<long> _nextContacts = new HashSet<long>();
         private static int _buildDepth;
         private static bool _dirty;
-        private static GameObject _pressed;
         internal static AsyncOperation _sceneLoad;
 
         /// <summary>Raised by Reset: other stand-ins clear their static caches here.</summary>
@@ -80,7 +79,7 @@ namespace UnityEngine
                 list.Clear();
             }
             _contacts.Clear();
-            (_buildDepth, _dirty, _pressed, _sceneLoad) = (0, false, null, null);
+            (_buildDepth, _dirty, _sceneLoad) = (0, false, null);
             SceneManager._activeSceneName = "";
             Time.Reset();
             Input.Reset();
@@ -175,16 +174,8 @@ namespace UnityEngine
 
         public static void PointerExit(GameObject target) => SendPointerEvent(target, EventTriggerType.PointerExit);
 
-        /// <summary>PointerDown then PointerUp, which clicks a Button on the object.</summary>
-        public static void Click(GameObject target)
-        {
-            PointerDown(target);
-            PointerUp(target);
-        }
-
         /// <summary>A pointer event of any type (BeginDrag, Drag, EndDrag too) to the enabled handlers
-        /// and EventTrigger entries of an active object. A PointerUp on the object last pressed (with no
-        /// exit between) is followed by a PointerClick, which is what presses a Button.</summary>
+        /// and EventTrigger entries of an active object.</summary>
         public static void SendPointerEvent(GameObject target, EventTriggerType type, Vector2 delta = default)
         {
             if (target == null || !target.activeInHierarchy)
@@ -207,9 +198,6 @@ namespace UnityEngine
                         case IPointerExitHandler exit when type == EventTriggerType.PointerExit:
                             exit.OnPointerExit(data);
                             break;
-                        case IPointerClickHandler click when type == EventTriggerType.PointerClick:
-                            click.OnPointerClick(data);
-                            break;
                         case EventTrigger trigger:
                             trigger.Execute(type, data);
                             break;
@@ -218,19 +206,6 @@ namespace UnityEngine
                 catch (Exception e)
                 {
                     ReportException(e, c.GetType().Name + " " + type);
-                }
-            }
-            if (type == EventTriggerType.PointerDown)
-            {
-                _pressed = target;
-            }
-            else if (type == EventTriggerType.PointerUp || type == EventTriggerType.PointerExit)
-            {
-                bool clicked = type == EventTriggerType.PointerUp && ReferenceEquals(_pressed, target);
-                _pressed = null;
-                if (clicked)
-                {
-                    SendPointerEvent(target, EventTriggerType.PointerClick, delta);
                 }
             }
         }

@@ -247,8 +247,6 @@ namespace UnityEngine
             }
         }
 
-        public bool isActiveAndEnabled => _live;
-
         internal override void CopyEngineState(Component source) => _enabled = ((Behaviour)source)._enabled;
     }
 

@@ -1,6 +1,5 @@
 // Stand-in for Unity's engine core: UnityEngine.UI components. Nothing is laid out or drawn: they
-// keep what the game sets; a Button's onClick runs when it is clicked (EngineHost.Click).
-using UnityEngine.Events;
+// keep what the game sets.
 using UnityEngine.EventSystems;
 
 namespace UnityEngine.UI
@@ -52,48 +51,15 @@ namespace UnityEngine.UI
         public bool interactable { get; set; } = true;
     }
 
-    public class Button : Selectable, IPointerClickHandler
+    public class Button : Selectable
     {
-        public class ButtonClickedEvent : UnityEvent
-        {
-        }
-
-        public ButtonClickedEvent onClick { get; set; } = new ButtonClickedEvent();
-
-        /// <summary>Runs onClick while interactable.</summary>
-        public virtual void OnPointerClick(PointerEventData eventData)
-        {
-            if (interactable && IsActive())
-            {
-                onClick.Invoke();
-            }
-        }
     }
 
-    /// <summary>Keeps its position and velocity; setting the position raises onValueChanged.</summary>
+    /// <summary>Keeps its position and velocity.</summary>
     public class ScrollRect : UIBehaviour
     {
-        public class ScrollRectEvent : UnityEvent<Vector2>
-        {
-        }
-
-        private float _position;
-
         public Vector2 velocity { get; set; }
-        public ScrollRectEvent onValueChanged { get; set; } = new ScrollRectEvent();
-
-        public float horizontalNormalizedPosition
-        {
-            get => _position;
-            set
-            {
-                if (_position != value)
-                {
-                    _position = value;
-                    onValueChanged.Invoke(new Vector2(value, 0f));
-                }
-            }
-        }
+        public float horizontalNormalizedPosition { get; set; }
     }
 
     public class LayoutElement : UIBehaviour
