@@ -60,13 +60,7 @@ namespace UnityEngine
         /// exceptions and Application's URL/reachability reset.</summary>
         public static void Reset()
         {
-            foreach (GameObject go in _objects.ToArray())
-            {
-                if (go.transform.parent == null)
-                {
-                    DestroyNow(go);
-                }
-            }
+            DestroyRoots(keepDontDestroyOnLoad: false);
             foreach (GameObject go in _objects)
             {
                 go._destroyed = true;
@@ -501,6 +495,18 @@ namespace UnityEngine
             obj._destroyed = _dirty = true;
         }
 
+        /// <summary>Destroys every root object (children with it) at once.</summary>
+        private static void DestroyRoots(bool keepDontDestroyOnLoad)
+        {
+            foreach (GameObject go in _objects.ToArray())
+            {
+                if (go._transform._parent == null && !(keepDontDestroyOnLoad && go._dontDestroy))
+                {
+                    DestroyNow(go);
+                }
+            }
+        }
+
         private static void Collect(GameObject go, List<Component> into)
         {
             into.AddRange(go._components);
@@ -742,13 +748,7 @@ namespace UnityEngine
                 return;
             }
             _sceneLoad = null;
-            foreach (GameObject go in _objects.ToArray())
-            {
-                if (go._transform._parent == null && !go._dontDestroy)
-                {
-                    DestroyNow(go);
-                }
-            }
+            DestroyRoots(keepDontDestroyOnLoad: true);
             BeginScene(op._sceneName);
             try
             {
