@@ -2,18 +2,13 @@
 // without encryption: values live in a JSON file under Application.persistentDataPath, written on Save.
 using System.Collections.Generic;
 using System.Globalization;
-using System.IO;
-using System.Text.Json;
 using UnityEngine;
 
 namespace SecPlayerPrefs
 {
     public static class SecurePlayerPrefs
     {
-        private const string kFileName = "secure-prefs.json";
-
-        private static Dictionary<string, string> _values;
-        private static string _loadedFrom;
+        private static readonly JsonDataFile<string> _file = new JsonDataFile<string>("secure-prefs.json");
 
         // Quitting (EngineHost.Reset) saves, as player prefs are saved when the app quits; the next
         // use loads them again.
@@ -21,10 +16,10 @@ namespace SecPlayerPrefs
         {
             EngineHost.OnReset += () =>
             {
-                if (_values != null)
+                if (_file.Loaded)
                 {
-                    Save();
-                    _values = null;
+                    _file.Save();
+                    _file.Forget();
                 }
             };
         }
@@ -81,23 +76,12 @@ namespace SecPlayerPrefs
 
         public static void Save()
         {
-            Values();
-            Directory.CreateDirectory(Path.GetDirectoryName(_loadedFrom));
-            File.WriteAllText(_loadedFrom, JsonSerializer.Serialize(_values));
+            _file.Save();
         }
 
-        // Loaded on first use, after a restart, and again when persistentDataPath points elsewhere.
         private static Dictionary<string, string> Values()
         {
-            string path = Path.Combine(Application.persistentDataPath, kFileName);
-            if (_values == null || path != _loadedFrom)
-            {
-                _loadedFrom = path;
-                _values = File.Exists(path)
-                    ? JsonSerializer.Deserialize<Dictionary<string, string>>(File.ReadAllText(path))
-                    : new Dictionary<string, string>();
-            }
-            return _values;
+            return _file.Values;
         }
     }
 }

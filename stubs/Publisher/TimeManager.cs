@@ -2,8 +2,6 @@
 // device clock: named time stamps, kept in a file under Application.persistentDataPath.
 using System;
 using System.Collections.Generic;
-using System.IO;
-using System.Text.Json;
 using HM;
 using UnityEngine;
 
@@ -11,10 +9,7 @@ namespace ELBELIA
 {
     public class TimeManager : HMSingleton<TimeManager>
     {
-        private const string kFileName = "time-stamps.json";
-
-        private static Dictionary<string, DateTime> _stamps;
-        private static string _loadedFrom;
+        private static readonly JsonDataFile<DateTime> _file = new JsonDataFile<DateTime>("time-stamps.json");
 
         static TimeManager()
         {
@@ -43,8 +38,7 @@ namespace ELBELIA
         public void ResetTimeStampForKey(string key, double secondsInPast = 0)
         {
             Stamps()[key] = Now - TimeSpan.FromSeconds(secondsInPast);
-            Directory.CreateDirectory(Path.GetDirectoryName(_loadedFrom));
-            File.WriteAllText(_loadedFrom, JsonSerializer.Serialize(_stamps));
+            _file.Save();
         }
 
         // Whole seconds since the key's stamp; 0 with no stamp.
@@ -63,15 +57,7 @@ namespace ELBELIA
 
         private static Dictionary<string, DateTime> Stamps()
         {
-            string path = Path.Combine(Application.persistentDataPath, kFileName);
-            if (_stamps == null || path != _loadedFrom)
-            {
-                _loadedFrom = path;
-                _stamps = File.Exists(path)
-                    ? JsonSerializer.Deserialize<Dictionary<string, DateTime>>(File.ReadAllText(path))
-                    : new Dictionary<string, DateTime>();
-            }
-            return _stamps;
+            return _file.Values;
         }
     }
 }
