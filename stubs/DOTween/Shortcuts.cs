@@ -3,7 +3,6 @@
 using System;
 using UnityEngine;
 using UnityEngine.UI;
-using TMPro;
 using Random = UnityEngine.Random;
 
 namespace DG.Tweening
@@ -120,13 +119,8 @@ namespace DG.Tweening
             return Tweener.By(target, duration, () => d => target.position = target.position + byValue * d);
         }
 
-        public static Tweener DOFade(this Image target, float endValue, float duration)
-        {
-            return Tweener.To(target, duration, () => target.color.a,
-                a => target.color = WithAlpha(target.color, a), endValue, Lerp);
-        }
-
-        public static Tweener DOFade(this TMP_Text target, float endValue, float duration)
+        // Images and TMP texts alike.
+        public static Tweener DOFade(this Graphic target, float endValue, float duration)
         {
             return Tweener.To(target, duration, () => target.color.a,
                 a => target.color = WithAlpha(target.color, a), endValue, Lerp);

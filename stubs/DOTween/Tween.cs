@@ -321,15 +321,6 @@ namespace DG.Tweening
         private static readonly List<Tween> _tweens = new List<Tween>();
         private static TweenRunner _runner;
 
-        static TweenManager()
-        {
-            EngineHost.OnReset += () =>
-            {
-                _tweens.Clear();
-                _runner = null;
-            };
-        }
-
         internal static void Add(Tween tween)
         {
             if (_runner == null)
