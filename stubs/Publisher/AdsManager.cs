@@ -15,16 +15,6 @@ namespace ELBELIA
     {
         public const string RewardedPlace = "rewarded";
 
-        static AdsManager()
-        {
-            // A fresh world drops the subscribers without OnDisable, so their handlers go too.
-            EngineHost.OnReset += () =>
-            {
-                OnFullscreenStarted = null;
-                OnFullscreenFinished = null;
-            };
-        }
-
         public static event Action OnFullscreenStarted;
         public static event Action OnFullscreenFinished;
 

@@ -11,11 +11,6 @@ namespace ELBELIA
     {
         private static readonly JsonDataFile<DateTime> _file = new JsonDataFile<DateTime>("time-stamps.json");
 
-        static TimeManager()
-        {
-            EngineHost.OnReset += () => OnTimeManagerUpdated = null;
-        }
-
         public static event Action<MonoBehaviour> OnTimeManagerUpdated;
 
         // Test hook: "now" is the device clock plus this offset. Only tests change it.

@@ -45,11 +45,6 @@ public class iTween : MonoBehaviour
     private Vector3 _to;
     private float _last;
 
-    static iTween()
-    {
-        EngineHost.OnReset += () => _running.Clear();
-    }
-
     public static Hashtable Hash(params object[] args)
     {
         if (args.Length % 2 != 0)
