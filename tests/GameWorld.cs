@@ -38,6 +38,13 @@ public abstract class GameWorld : IDisposable
         Frames(60);
     }
 
+    // One restart: the game on the same data folder, its start screen up.
+    protected void Restart()
+    {
+        Scenes.Launch(DataPath);
+        Frames(60);
+    }
+
     protected static void Frames(int count)
     {
         EngineHost.RunFrames(count);

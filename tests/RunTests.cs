@@ -144,7 +144,7 @@ public class RunTests : GameWorld
         Assert.Equal("1", TextOf("ScoreBestBackText"));
         Assert.True(Shows("ScoreBackBestLabel"));
 
-        Scenes.Launch(DataPath);
+        Restart();
         Assert.Equal(1, Sp.BestScore);
         Assert.Equal(1, Sp.TotalCoins);
     }

@@ -33,13 +33,6 @@ public class ShopTests : GameWorld
         Shop.ShopUnitPressed(Scenes.Get<ShopUnit>("Unit" + slot));
     }
 
-    // One restart: the game on the same data folder, its start screen up.
-    private void Restart()
-    {
-        Scenes.Launch(DataPath);
-        Frames(60);
-    }
-
     private static bool Interactable(string path)
     {
         return Scenes.Get<Button>(path).interactable;

@@ -32,8 +32,7 @@ public class StartTests : GameWorld
         Assert.Equal(1, Sp.SessionCounter);
         Ui.NotifPressed();
 
-        Scenes.Launch(DataPath);
-        Frames(60);
+        Restart();
 
         Assert.Equal(2, Sp.SessionCounter);
         Assert.False(Sp.NotificationsEnabledByUser);
@@ -159,8 +158,7 @@ public class StartTests : GameWorld
         RemoteSettings("{\"ShopValues\": [10, 20, 30], \"GiftValues\": \"[-1, 5]\", \"NotificationHours\": [\"2\", 4],"
             + " \"LowPriceTier\": \"70\", \"HighPriceTier\": \"many\", \"ConnectTimeout\": 2.5,"
             + " \"TermsURL\": \"https://terms.example\"}");
-        Scenes.Launch(DataPath);
-        Frames(60);
+        Restart();
 
         Ui.OpenCoins();
         Assert.Equal(new[] { "10", "20", "30" }, Enumerable.Range(0, 3).Select(i => TextOf("ShopAmmountText" + i)));
