@@ -233,10 +233,11 @@ public static class Scenes
         GameObject membership = Ui("MembershipPopup", root, 0, 0, 1000, 1600, typeof(DiamondMembershipController));
         GameObject end = Ui("EndGameNode", root, 0, 0, 1080, 1920, typeof(Image), typeof(Animator));
         GameObject revive = Ui("RevivePopup", root, 0, 0, 900, 1100, typeof(ReviveController));
-        GameObject back = Ui("BackCounter", root, 0, 0, 400, 400);
+        GameObject back = Ui("BackCounter", root, 0, 0, 400, 400, typeof(NodeAutoCloser));
+        Fill(back.GetComponent<NodeAutoCloser>(), back.transform);
         GameObject flasher = Ui("Flasher", root, 0, 0, 1080, 1920, typeof(Image), typeof(FlasherController));
         Set(flasher.GetComponent<FlasherController>(), "_image", flasher.GetComponent<Image>());
-        Wire(mgm, "_uiController", ui, "_revivePopup", revive, "_flasher", flasher);
+        Wire(mgm, "_uiController", ui, "_revivePopup", revive, "_flasher", flasher, "_backCounter", back);
 
         Wire(ui, "_mainGameManager", mgm, "_anim", canvas.GetComponent<Animator>(), "_coinsIconPrefab", coinIcon,
             "_flyingCharPrefab", flyingChar, "_backCounter", back, "_mainNode", main, "_skinsShopNode", skins,

@@ -248,7 +248,9 @@ public class InAppManager : MonoBehaviour, IStoreListener
 
         return null;
 #elif UNITY_ANDROID
-        _sp.SubscriptionActive = _controller.products.all.Any(p => p.definition.id.StartsWith(kSubscrPrefix) && p.hasReceipt);
+        // Only the check after a verified purchase turns the membership on; any check turns it off
+        // once no subscription receipt is left.
+        _sp.SubscriptionActive = (afterPurchasing || _sp.SubscriptionActive) && _controller.products.all.Any(p => p.definition.id.StartsWith(kSubscrPrefix) && p.hasReceipt);
         return null;
 #else
                 return null;

@@ -35,6 +35,7 @@ public class MainGameManager : MonoBehaviour
 	[SerializeField] private GameObject _revivePopup;
 	[SerializeField] private GameObject _tutorialFingerPrefab;
 	[SerializeField] private GameObject _flasher;
+	[SerializeField] private GameObject _backCounter;
 
 	[Space]
     public GatesController gatesUp;
@@ -361,6 +362,7 @@ public class MainGameManager : MonoBehaviour
         _sp.gameState = Constants.GameState.GameDead;
         StartCoroutine(AfterDieActions());
         
+        _flasher.SetActive(true);
         _mainCamera.DOShakePosition(timeToFallDown, 1, 25, 90, true); 
 	    _mainCamera.DOShakeRotation(timeToFallDown, 1, 25, 10, true);
     }
@@ -514,8 +516,9 @@ public class MainGameManager : MonoBehaviour
 
     IEnumerator AfterDieActions()
     {
-		// Order matters: bang and hide first, vehicles fall after bangShowTime, the field is
-		// cleared after timeToFallDown, then the chest or ad, then the end screen.
+		// Order matters: bang and hide first, the revive offer after bangShowTime (a revive goes
+		// back to the run after the back counter), else vehicles fall, the field is cleared after
+		// timeToFallDown, then the chest or ad, then the end screen.
 		ShowBang(_charController.gameObject.transform.position);
 
 		if (_uiController.tapticSupported && _sp.TapticEnabled)
@@ -524,6 +527,20 @@ public class MainGameManager : MonoBehaviour
 		_charController.DieAndHideChar();
 		
         yield return new WaitForSeconds(bangShowTime);
+
+		_sp.canContinueAfterRevive = false;
+		_revivePopup.SetActive(true);
+		yield return new WaitUntil(() => _sp.canContinueAfterRevive);
+
+		if (_sp.reviveSuccessful)
+		{
+			yield return new WaitUntil(() => !_backCounter.activeSelf);
+			_charController.Revive();
+			_charController.SwitchToLastCharAction();
+			_sp.gameState = Constants.GameState.GameRunning;
+			yield break;
+		}
+
         FallAllEvils();
 		
         yield return new WaitForSeconds(timeToFallDown);

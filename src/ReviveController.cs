@@ -3,8 +3,8 @@ using UnityEngine.UI;
 using TMPro;
 
 /// <summary>
-/// Offer shown when the run ends: the player revives by paying coins or skips; a circular timer
-/// counts down and declines for them when it runs out.
+/// Offer shown after a crash: the player revives by paying coins or watching a video, or skips; a
+/// circular timer counts down and declines for them when it runs out.
 /// </summary>
 public class ReviveController : MonoBehaviour
 {
@@ -153,6 +153,7 @@ public class ReviveController : MonoBehaviour
     {
         _canAnimate = false;
         Toolbox.Instance.soundManager.PlayButtonSound();
+        ELBELIA.AdsManager.Instance.StartRewardedAd((placement, viewed) => OnVideoEnd(viewed));
     }
 
 

@@ -1,3 +1,4 @@
+using ELBELIA;
 using UnityEngine;
 
 /// <summary>
@@ -69,9 +70,13 @@ public class SoundManager : MonoBehaviour {
     }
 
     void OnEnable() {
+        AdsManager.OnFullscreenStarted += AdvStarted;
+        AdsManager.OnFullscreenFinished += AdvEnded;
     }
 
     void OnDisable() {
+        AdsManager.OnFullscreenStarted -= AdvStarted;
+        AdsManager.OnFullscreenFinished -= AdvEnded;
     }
 
     /// <summary>

@@ -335,7 +335,7 @@ public class StatePersister : MonoBehaviour {
             if (SecurePlayerPrefs.HasKey(kLastDayVideoShowedPrefsKey))
                 return SecurePlayerPrefs.GetInt(kLastDayVideoShowedPrefsKey);
             else
-                return DateTime.Today.Day;
+                return 0;
         }
         set
         {
