@@ -24,8 +24,10 @@ public static class Program
         string line;
         while ((line = Console.ReadLine()) != null)
         {
+            // A '#' starts a comment anywhere in a line.
+            line = line.Split('#')[0];
             string[] words = _word.Matches(line).Select(m => m.Groups[1].Success ? m.Groups[1].Value : m.Groups[2].Value).ToArray();
-            if (words.Length == 0 || words[0].StartsWith("#"))
+            if (words.Length == 0)
             {
                 continue;
             }
@@ -60,6 +62,10 @@ public static class Program
                     : new Vector2(Screen.width / 2f, Screen.height / 2f));
                 EngineHost.RunFrame(FrameTime);
                 return;
+            case "drag":
+                EngineHost.Drag(Scenes.Find(args[0]) ?? throw new ArgumentException("no object " + args[0]),
+                    new Vector2(float.Parse(args[1], CultureInfo.InvariantCulture), 0f), args.Length > 2 ? int.Parse(args[2]) : 10, FrameTime);
+                return;
             case "pause":
             case "resume":
                 EngineHost.Broadcast("OnApplicationPause", command == "pause");
@@ -74,8 +80,11 @@ public static class Program
         Member(command, args);
     }
 
-    // [Object/]Type.member[.member...] [args]: calls a method, or prints (with args, sets) a field
-    // or property, of the scene's component of that type (or of the type itself when static).
+    // [Object/]Type.member[.member...] [args]: calls a method, or prints a field or property, of the
+    // scene's component of that type (or of the type itself when static). Only what a host does is
+    // called: see MayCall.
+    private static readonly string[] _hostActions =
+        { "EngineHost.PointerDown", "EngineHost.PointerUp", "EngineHost.SendPointerEvent", "Random.InitState" };
     private static void Member(string command, string[] args)
     {
         int slash = command.LastIndexOf('/');
@@ -83,7 +92,7 @@ public static class Program
         string[] names = command.Substring(slash + 1).Split('.');
         if (names.Length < 2)
         {
-            throw new ArgumentException("unknown command (frames N, tap [x y], pause, resume, show, Type.Method [args], Type.member)");
+            throw new ArgumentException("unknown command (frames N, tap [x y], drag Object dx [frames], pause, resume, show, Type.Method [args], Type.member)");
         }
         Type type = new[] { typeof(MainGameManager).Assembly, typeof(GameObject).Assembly }.SelectMany(a => a.GetTypes())
             .OrderBy(t => t.IsNested).FirstOrDefault(t => t.Name == names[0]) ?? throw new ArgumentException("no type " + names[0]);
@@ -95,7 +104,7 @@ public static class Program
         }
         for (int i = 1; i < names.Length - 1; i++)
         {
-            target = Value(target, type, names[i], null);
+            target = Value(target, type, names[i]);
             type = target?.GetType() ?? throw new ArgumentException(names[i] + " is null");
         }
         string name = names[names.Length - 1];
@@ -103,11 +112,15 @@ public static class Program
             .Where(m => m.Name == name).ToArray();
         if (methods.Length == 0)
         {
-            object value = Value(target, type, name, args);
+            object value = Value(target, type, name);
             Console.WriteLine(command + " = " + Format(value));
             return;
         }
-        foreach (MethodInfo method in methods)
+        if (!methods.Any(m => MayCall(type, m)))
+        {
+            throw new ArgumentException(type.Name + "." + name + " is not the host's to call");
+        }
+        foreach (MethodInfo method in methods.Where(m => MayCall(type, m)))
         {
             ParameterInfo[] parameters = method.GetParameters();
             if (args.Length > parameters.Length || parameters.Skip(args.Length).Any(p => !p.IsOptional))
@@ -134,8 +147,17 @@ public static class Program
         throw new ArgumentException("no " + type.Name + "." + name + " takes (" + string.Join(", ", args) + ")");
     }
 
-    // A public field's or property's value; with one argument it is set first.
-    private static object Value(object target, Type type, string name, string[] args)
+    // A public method of the game's own components, as a button or an animation event would call
+    // it (no property accessor, nothing of the saved state), or one of the host's actions.
+    private static bool MayCall(Type type, MethodInfo method)
+    {
+        return _hostActions.Contains(type.Name + "." + method.Name)
+            || method.DeclaringType.Assembly == typeof(MainGameManager).Assembly && typeof(Component).IsAssignableFrom(method.DeclaringType)
+            && method.DeclaringType != typeof(StatePersister) && !method.IsSpecialName;
+    }
+
+    // A public field's or property's value.
+    private static object Value(object target, Type type, string name)
     {
         const BindingFlags flags = BindingFlags.Public | BindingFlags.Instance | BindingFlags.Static;
         FieldInfo field = type.GetField(name, flags);
@@ -143,22 +165,6 @@ public static class Program
         if (field == null && property == null)
         {
             throw new ArgumentException("no public " + type.Name + "." + name);
-        }
-        Type valueType = field?.FieldType ?? property.PropertyType;
-        if (args != null && args.Length > 0)
-        {
-            if (!TryConvert(args[0], valueType, out object value))
-            {
-                throw new ArgumentException("not a " + valueType.Name + ": " + args[0]);
-            }
-            if (field != null)
-            {
-                field.SetValue(target, value);
-            }
-            else
-            {
-                property.SetValue(target, value);
-            }
         }
         return field != null ? field.GetValue(target) : property.GetValue(target);
     }

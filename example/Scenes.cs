@@ -9,6 +9,7 @@ using System.Text.RegularExpressions;
 using TMPro;
 using UnityEngine;
 using UnityEngine.Events;
+using UnityEngine.EventSystems;
 using UnityEngine.UI;
 using Ability = StatePersister.CharAbility;
 using HowToGet = StatePersister.HowToGet;
@@ -284,7 +285,8 @@ public static class Scenes
 
         BuildSkinsShop(skins, ui);
 
-        foreach (GameObject popup in new[] { settings, skins, shop, chest, connecting, membership, end, revive, back, flasher })
+        foreach (GameObject popup in new[] { settings, skins, shop, chest, connecting, membership, end, revive, back, flasher,
+            ((TMP_Text)GetField(ui, "_GDPRText")).gameObject })
         {
             popup.SetActive(false);
         }
@@ -294,7 +296,7 @@ public static class Scenes
     private static void BuildSkinsShop(GameObject skins, StartUIController ui)
     {
         SkinsShopController shop = skins.GetComponent<SkinsShopController>();
-        GameObject scroll = Ui("Scroll", skins.transform, 0, 200, 1080, 700, typeof(ScrollRect));
+        GameObject scroll = Ui("Scroll", skins.transform, 0, 200, 1080, 700, typeof(ScrollRect), typeof(EventTrigger));
         GameObject content = Ui("Content", scroll.transform, 0, 0, 0, 700, typeof(HorizontalLayoutGroup));
         for (int page = 0; page < 3; page++)
         {
@@ -320,6 +322,13 @@ public static class Scenes
             "_contenTransform", content.transform, "_scrollRect", scroll.GetComponent<ScrollRect>(),
             "_mainCanvasTr", ui.transform, "_canvasScaler", ui.GetComponent<CanvasScaler>());
         Fill(shop, skins.transform, "_buyButton: _buyButtonText", "_buyForVideosButton: _buyForVideoButtonText");
+        ScrollRect scrollRect = scroll.GetComponent<ScrollRect>();
+        scrollRect.content = (RectTransform)content.transform;
+        scrollRect.onValueChanged.AddListener(shop.OnValueChanged);
+        EventTrigger trigger = scroll.GetComponent<EventTrigger>();
+        BtnScaleScript.AddEventTriggerListener(trigger, EventTriggerType.InitializePotentialDrag, data => shop.OnDragInit());
+        BtnScaleScript.AddEventTriggerListener(trigger, EventTriggerType.BeginDrag, data => shop.OnDragStart());
+        BtnScaleScript.AddEventTriggerListener(trigger, EventTriggerType.EndDrag, data => shop.OnDragEnd());
     }
 
     // ---- lookups ----

@@ -6,6 +6,8 @@ using System.Linq;
 using System.Text.Encodings.Web;
 using System.Text.Json;
 
+[assembly: System.Runtime.CompilerServices.InternalsVisibleTo("Tests")]
+
 namespace UnityEngine.Purchasing
 {
     public class StandardPurchasingModule
@@ -18,8 +20,9 @@ namespace UnityEngine.Purchasing
         }
 
         // Test hook, set only by a test's own call (and cleared by EngineHost.Reset): while true,
-        // the store takes payment and hands the game a receipt. Nothing else sets it.
-        public static bool TestPaysPurchases { get; set; }
+        // the store takes payment and hands the game a receipt. Nothing else sets it: it is visible
+        // to the Tests assembly alone.
+        internal static bool TestPaysPurchases { get; set; }
 
         public static StandardPurchasingModule Instance()
         {

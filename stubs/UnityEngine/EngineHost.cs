@@ -166,7 +166,21 @@ namespace UnityEngine
         public static void PointerUp(GameObject target, Vector2 delta = default) =>
             SendPointerEvent(target, EventTriggerType.PointerUp, delta);
 
-        public static void PointerExit(GameObject target) => SendPointerEvent(target, EventTriggerType.PointerExit);
+        /// <summary>A finger's drag on an object: PointerDown, InitializePotentialDrag and BeginDrag, then
+        /// a Drag of an equal step in each of the frames, then EndDrag and PointerUp.</summary>
+        public static void Drag(GameObject target, Vector2 travel, int frames, float deltaTime = 1f / 60f)
+        {
+            PointerDown(target);
+            SendPointerEvent(target, EventTriggerType.InitializePotentialDrag);
+            SendPointerEvent(target, EventTriggerType.BeginDrag);
+            for (int i = 0; i < frames; i++)
+            {
+                SendPointerEvent(target, EventTriggerType.Drag, travel / frames);
+                RunFrame(deltaTime);
+            }
+            SendPointerEvent(target, EventTriggerType.EndDrag);
+            PointerUp(target);
+        }
 
         /// <summary>A pointer event of any type (BeginDrag, Drag, EndDrag too) to the enabled handlers
         /// and EventTrigger entries of an active object.</summary>
@@ -176,7 +190,7 @@ namespace UnityEngine
             {
                 return;
             }
-            var data = new PointerEventData { delta = delta, position = Input.mousePosition };
+            var data = new PointerEventData { delta = delta };
             foreach (Component c in target._components.FindAll(x => x._live))
             {
                 try
@@ -191,6 +205,9 @@ namespace UnityEngine
                             break;
                         case IPointerExitHandler exit when type == EventTriggerType.PointerExit:
                             exit.OnPointerExit(data);
+                            break;
+                        case IDragHandler drag when type == EventTriggerType.Drag:
+                            drag.OnDrag(data);
                             break;
                         case EventTrigger trigger:
                             trigger.Execute(type, data);

@@ -1,5 +1,5 @@
 // Stand-in for Unity's engine core: UnityEngine.EventSystems (pointer events and EventTrigger).
-// There is no input module: events come from EngineHost.PointerDown/PointerUp/PointerExit/SendPointerEvent.
+// There is no input module: events come from EngineHost.PointerDown/PointerUp/Drag/SendPointerEvent.
 using System;
 using System.Collections.Generic;
 using UnityEngine.Events;
@@ -17,7 +17,6 @@ namespace UnityEngine.EventSystems
     public class PointerEventData : BaseEventData
     {
         public Vector2 delta { get; set; }
-        public Vector2 position { get; set; }
     }
 
     public interface IEventSystemHandler
@@ -39,25 +38,20 @@ namespace UnityEngine.EventSystems
         void OnPointerExit(PointerEventData eventData);
     }
 
+    public interface IDragHandler : IEventSystemHandler
+    {
+        void OnDrag(PointerEventData eventData);
+    }
+
     public enum EventTriggerType
     {
-        PointerEnter,
         PointerExit,
         PointerDown,
         PointerUp,
-        PointerClick,
         Drag,
-        Drop,
-        Scroll,
-        UpdateSelected,
-        Select,
-        Deselect,
-        Move,
         InitializePotentialDrag,
         BeginDrag,
-        EndDrag,
-        Submit,
-        Cancel
+        EndDrag
     }
 
     /// <summary>Calls the callbacks of the entries whose eventID matches the event.</summary>
@@ -71,7 +65,7 @@ namespace UnityEngine.EventSystems
         [Serializable]
         public class Entry
         {
-            public EventTriggerType eventID = EventTriggerType.PointerClick;
+            public EventTriggerType eventID;
             public TriggerEvent callback = new TriggerEvent();
         }
 

@@ -1,6 +1,7 @@
 // Stand-in for Unity's engine core: UnityEngine.UI components. Nothing is laid out or drawn: they
 // keep what the game sets.
 using UnityEngine.EventSystems;
+using UnityEngine.Events;
 
 namespace UnityEngine.UI
 {
@@ -56,10 +57,37 @@ namespace UnityEngine.UI
     }
 
     /// <summary>Keeps its position and velocity.</summary>
-    public class ScrollRect : UIBehaviour
+    /// <summary>Scrolls horizontally: a drag moves the position by the pointer's travel over the
+    /// scrollable width (the content's less the view's), clamped to 0..1, and sets velocity to the
+    /// step's speed in pixels per second; there is no inertia after release.</summary>
+    public class ScrollRect : UIBehaviour, IDragHandler
     {
+        private float _horizontalNormalizedPosition;
+
+        public RectTransform content { get; set; }
         public Vector2 velocity { get; set; }
-        public float horizontalNormalizedPosition { get; set; }
+        public UnityEvent<Vector2> onValueChanged { get; set; } = new UnityEvent<Vector2>();
+
+        /// <summary>Each change, by a drag or by code, raises onValueChanged with the position.</summary>
+        public float horizontalNormalizedPosition
+        {
+            get => _horizontalNormalizedPosition;
+            set
+            {
+                if (value != _horizontalNormalizedPosition)
+                {
+                    _horizontalNormalizedPosition = value;
+                    onValueChanged.Invoke(new Vector2(value, 0f));
+                }
+            }
+        }
+
+        public void OnDrag(PointerEventData eventData)
+        {
+            float scrollable = content.sizeDelta.x - ((RectTransform)transform).sizeDelta.x;
+            horizontalNormalizedPosition = Mathf.Clamp01(horizontalNormalizedPosition - eventData.delta.x / scrollable);
+            velocity = new Vector2(eventData.delta.x / Time.deltaTime, 0f);
+        }
     }
 
     public class LayoutElement : UIBehaviour
