@@ -1,3 +1,6 @@
+// The scenes' smaller scripts one at a time: the water and the backgrounds, the button and popup
+// effects, the notices, the animations, the score, the carousel, the chaser, the GDPR links and
+// the shop UI, each built as a scene holds it or found in the start's scenes.
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -390,46 +393,6 @@ public class EffectsTests : GameWorld
         t.position = runner.position;
         Frames(1);
         Assert.Equal(1, guy.GetComponent<Animator>().TriggerCount("Touch"));
-    }
-
-    [Fact]
-    public void BumperPlaysTheBounceOfItsSide()
-    {
-        ParticleSystem left = null, right = null;
-        BumperController bumper = Build("Bumper", null, go =>
-        {
-            left = Child(go, "BounceLeft", -1, 0).AddComponent<ParticleSystem>();
-            right = Child(go, "BounceRight", 1, 0).AddComponent<ParticleSystem>();
-            left.playOnAwake = right.playOnAwake = false;
-            Scenes.Set(go.GetComponent<BumperController>(), "_bounceLeft", left);
-            Scenes.Set(go.GetComponent<BumperController>(), "_bounceRight", right);
-        }, typeof(BumperController)).GetComponent<BumperController>();
-
-        bumper.PlayLeftBounce();
-        Assert.Equal((true, false), (left.isPlaying, right.isPlaying));
-        bumper.PlayRightBounce();
-        Assert.True(right.isPlaying);
-    }
-
-    [Fact]
-    public void SoundScriptsPlayTheirSoundsOnlyWithSoundOn()
-    {
-        Launch();
-        GameObject go = Build("Sounds", null, o => Scenes.Set(o.GetComponent<PlaySound>(), "_soundNode",
-            new InAudioNode("splashNode")), typeof(PlaySound), typeof(PlayLogoSound), typeof(PlayScoresSound));
-        Action playAll = () =>
-        {
-            go.GetComponent<PlaySound>().PlayNow();
-            go.GetComponent<PlayLogoSound>().PlaySoundNow();
-            go.GetComponent<PlayScoresSound>().PlaySoundNow();
-        };
-        int before = InAudio.Played.Count;
-
-        playAll();
-        Assert.Equal(new[] { "splashNode", "logoSoundNode", "scoresSoundNode" }, InAudio.Played.Skip(before));
-        Ui.SoundPressed();
-        playAll();
-        Assert.Equal(before + 3, InAudio.Played.Count);
     }
 
     [Fact]

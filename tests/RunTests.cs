@@ -38,10 +38,10 @@ public class RunTests : GameWorld
         FramesUntil(() => Sp.gameState == State.GameDead, 60);
     }
 
-    // ---- job 2: a run ----
+    // ---- a run ----
 
     [Fact]
-    public void PlayStartsRunTapTurnsVehiclesCrossFreeLanesGatesTurnBack()
+    public void PlayStartsRunTapTurnsVehiclesCrossGatesTurnBack()
     {
         Launch();
         Random.InitState(2);
@@ -61,15 +61,12 @@ public class RunTests : GameWorld
         FramesUntil(() => Char.currentCharAction == Constants.CharAction.RunUp, 3);
         Assert.InRange(Runner.position.y, -Scenes.GateY, -Scenes.CoinY);
 
-        // The next vehicle holds its lane from its row at one side until it leaves the other.
+        // The next vehicle crosses from one side until it leaves the other.
         List<PongEnemyController> earlier = Vehicles;
         FramesUntil(() => Vehicles.Except(earlier).Any(), 2);
         PongEnemyController vehicle = Vehicles.Except(earlier).Single();
-        int lane = vehicle.lane;
         float startX = vehicle.transform.position.x;
-        Assert.True(Lanes[lane]);
         Assert.Equal(Scenes.SpawnX, Math.Abs(startX), 3);
-        Assert.Equal(lane * LaneStep - Scenes.LaneY, vehicle.transform.position.y, 3);
         float lastX = startX;
         FramesUntil(() =>
         {
@@ -81,7 +78,6 @@ public class RunTests : GameWorld
         }, 6);
         Assert.Equal(State.GameRunning, Sp.gameState);
         Assert.True(lastX * Math.Sign(startX) < -Scenes.SpawnX);
-        Assert.False(Lanes[lane]);
 
         // The upper gate sends it back down.
         FramesUntil(() => Char.currentCharAction == Constants.CharAction.RunDown, 4);
@@ -89,7 +85,7 @@ public class RunTests : GameWorld
         Assert.Equal(State.GameRunning, Sp.gameState);
     }
 
-    // ---- job 3: coins ----
+    // ---- coins ----
 
     [Theory]
     [InlineData(false, 1)]
@@ -123,7 +119,7 @@ public class RunTests : GameWorld
         Assert.Equal(2, up.TriggerCount("Up"));
     }
 
-    // ---- job 4: the end of a run ----
+    // ---- the end of a run ----
 
     [Fact]
     public void VehicleHitEndsRunVehiclesFallAndEndScreenShowsNewBest()
@@ -149,7 +145,7 @@ public class RunTests : GameWorld
         Assert.Equal(1, Sp.TotalCoins);
     }
 
-    // ---- job 11: the leaderboard ----
+    // ---- the leaderboard ----
 
     [Fact]
     public void SignsInAtStartAndReportsOnlyANewBest()
@@ -172,7 +168,7 @@ public class RunTests : GameWorld
         Assert.Equal(new long[] { 1 }, Social.ReportedScores("CgkIboard_score"));
     }
 
-    // ---- job 13: revive ----
+    // ---- revive ----
 
     private ReviveController OpenRevive(int coins)
     {

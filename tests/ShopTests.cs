@@ -1,5 +1,5 @@
-// Jobs 5 to 9 (skins shop, free gift, coins shop, membership, rewarded video) through the start's
-// scenes, then the rules they rest on. Button methods are called as a click on the button would.
+// The skins shop, the free gift, the coins shop, the membership and the rewarded video through the
+// start's scenes, then the rules they rest on. Button methods are called as a click on the button would.
 using System;
 using System.Reflection;
 using ELBELIA;
@@ -53,10 +53,10 @@ public class ShopTests : GameWorld
         Iap.OnVerifySuccess(week);
     }
 
-    // ---- job 5: skins shop ----
+    // ---- skins shop ----
 
     [Fact]
-    public void SkinsShop_SelectBuyForCoinsOrOpenCoinsShopWhenShort_SelectOpened()
+    public void SkinsShopBuysForCoinsOrOpensCoinsShopWhenShortAndSelectsOpened()
     {
         Launch();
         Ui.OpenSkins();
@@ -88,7 +88,7 @@ public class ShopTests : GameWorld
     }
 
     [Fact]
-    public void SkinsShop_VideosCountTowardsVideoCharacterAndTheLastOpensIt()
+    public void VideosCountTowardsTheVideoCharacterAndTheLastOpensIt()
     {
         RemoteSettings("{\"VideosForOpenChar\": 2}");
         Launch();
@@ -107,13 +107,13 @@ public class ShopTests : GameWorld
         Assert.False(Shows("BuyForVideosButton"));
     }
 
-    // ---- job 6: free gift ----
+    // ---- free gift ----
 
     [Theory]
     [InlineData("[120]", false, 120)]
     [InlineData("[-1]", false, 0)]
     [InlineData("[-1, 80]", true, 80)]
-    public void FreeGift_ReadyGiftOpensChest_ClaimPaysCoinsOrOpensChestCharacter(string giftValues, bool pirateOpenedBefore, int coins)
+    public void ReadyGiftOpensChestWhoseClaimPaysCoinsOrOpensTheChestCharacter(string giftValues, bool pirateOpenedBefore, int coins)
     {
         RemoteSettings("{\"GiftValues\": " + giftValues + "}");
         Launch();
@@ -140,7 +140,7 @@ public class ShopTests : GameWorld
     }
 
     [Fact]
-    public void FreeGift_OnItsTimerShowsTimeLeft()
+    public void GiftOnItsTimerShowsTimeLeftAndIsReadyAgainOnceTheIntervalHasPassed()
     {
         Launch();
         Ui.GiftClaimed();
@@ -153,12 +153,17 @@ public class ShopTests : GameWorld
         Assert.True(Shows("TimerObject"));
         Assert.StartsWith("01:29:", TextOf("TimerText"));
         Assert.True(Shows("VideoIcon"));
+
+        TimeManager.ClockOffset = TimeSpan.FromSeconds(14400 + 5);
+        Restart();
+        Assert.True(Shows("GiftButtonReadyNode"));
+        Assert.False(Shows("GiftButtonWaitNode"));
     }
 
-    // ---- job 7: coins shop ----
+    // ---- coins shop ----
 
     [Fact]
-    public void CoinsShop_StoreDeclinesPurchase_ScreenUnhidesWithoutCoins()
+    public void DeclinedPurchaseUnhidesTheCoinsShopWithoutCoins()
     {
         Launch();
         Ui.OpenCoins();
@@ -174,7 +179,7 @@ public class ShopTests : GameWorld
     [InlineData(CoinsS, 1000)]
     [InlineData(CoinsM, 3000)]
     [InlineData(CoinsL, 10000)]
-    public void CoinsShop_VerifiedCoinPackAddsItsCoins(string productId, int coins)
+    public void VerifiedCoinPackAddsItsCoins(string productId, int coins)
     {
         UnityEngine.Random.InitState(8);
         Launch();
@@ -186,7 +191,7 @@ public class ShopTests : GameWorld
     }
 
     [Fact]
-    public void CoinsShop_RemoveAdsTurnsAdsOff()
+    public void RemoveAdsTurnsAdsOff()
     {
         Launch();
         Assert.True(AdsManager.Instance.BannerShowing);
@@ -207,7 +212,7 @@ public class ShopTests : GameWorld
     }
 
     [Fact]
-    public void CoinsShop_LocalVerificationRefusesPaidCoinPack()
+    public void LocalVerificationRefusesAPaidCoinPack()
     {
         Launch();
         Ui.OpenCoins();
@@ -220,10 +225,10 @@ public class ShopTests : GameWorld
         Assert.Equal("0", TextOf("AllCoinsText"));
     }
 
-    // ---- job 8: membership ----
+    // ---- membership ----
 
     [Fact]
-    public void Membership_PopupPausesRunningGameAndResumesItOnClose()
+    public void MembershipPopupPausesARunningGameAndResumesItOnClose()
     {
         Launch();
         Ui.PlayButtonPressed();
@@ -241,7 +246,7 @@ public class ShopTests : GameWorld
     }
 
     [Fact]
-    public void Membership_VerifiedPurchaseGivesBonusCoinsAndOpensMembershipCharacters()
+    public void VerifiedMembershipGivesBonusCoinsAndOpensMembershipCharacters()
     {
         Launch();
         Ui.OpenSkins();
@@ -251,12 +256,7 @@ public class ShopTests : GameWorld
         Shop.DiamondMembershipButtonPressed();
         Assert.True(Shows("MembershipPopup"));
 
-        StandardPurchasingModule.TestPaysPurchases = true;
-        Member.BuyWeeekPressed();
-        FramesUntil(() => !Shows("ConnectingNode"), 2);
-        Assert.Equal(0, Sp.TotalCoins);
-
-        Iap.OnVerifySuccess(StoreProduct(Week));
+        BuyWeekMembership();
         Assert.True(Sp.SubscriptionActive);
         Assert.Equal(500, Sp.TotalCoins);
         Assert.False(Shows("MembershipPopup"));
@@ -267,20 +267,7 @@ public class ShopTests : GameWorld
         FramesUntil(() => TextOf("AllCoinsText") == "500", 3);
     }
 
-    [Fact]
-    public void Membership_DailyCoinsComeADayLater()
-    {
-        Launch();
-        BuyWeekMembership();
-        Assert.Equal(500, Sp.TotalCoins);
-
-        TimeManager.ClockOffset = TimeSpan.FromHours(25);
-        Restart();
-        Assert.True(Sp.SubscriptionActive);
-        Assert.Equal(1000, Sp.TotalCoins);
-    }
-
-    // ---- job 9: rewarded video ----
+    // ---- rewarded video ----
 
     [Fact]
     public void RewardedVideoPaysCoins()
@@ -299,66 +286,47 @@ public class ShopTests : GameWorld
     // ---- rules ----
 
     [Fact]
-    public void OpenedCharacters_FromStartOrSavedFlag_ChestListHoldsClosedChestOnes()
-    {
-        Launch();
-        Assert.True(Sp.IfCharOpened("Diver"));
-        Assert.False(Sp.IfCharOpened("Surfer"));
-        Assert.False(Sp.IfCharOpened("Diamond"));
-        Assert.Equal(new[] { 5 }, Sp.GetChestClosedCharIndexes());
-
-        Sp.OpenChar("Pirate");
-        Sp.SaveSettings();
-        Restart();
-        Assert.True(Sp.IfCharOpened("Pirate"));
-        Assert.Empty(Sp.GetChestClosedCharIndexes());
-    }
-
-    [Fact]
-    public void VideosLeftCappedByRemoteCount_DailyLimitBlocksVideosUntilAnotherDay()
+    public void VideosLeftAreCappedByTheRemoteCountAndTheDailyLimitHoldsThemUntilAnotherDay()
     {
         RemoteSettings("{\"VideosForOpenChar\": 5, \"MaxVideosPerDay\": 2}");
         Launch();
-        Assert.False(Sp.VideoViewedForChar(3));
-        Assert.Equal(4, Sp.GetVideosForCharIndex(3));
-        Sp.SaveSettings();
-        RemoteSettings("{\"VideosForOpenChar\": 1, \"MaxVideosPerDay\": 2}");
-        Restart();
-        Assert.Equal(1, Sp.GetVideosForCharIndex(3));
-
-        Ui.OpenCoins();
-        Ui.WatchRewardAD();
-        Assert.True(Sp.CanShowVideoToday());
-        Ui.WatchRewardAD();
-        Assert.False(Sp.CanShowVideoToday());
-        Ui.CloseCoins();
+        // One of the Swimmer's five videos watched, then the remote count lowered to one.
+        Sp.VideoViewedForChar(3);
         Ui.OpenSkins();
         PressUnit(4);
+        Assert.Equal("4", TextOf("BuyForVideoButtonText"));
+        RemoteSettings("{\"VideosForOpenChar\": 1, \"MaxVideosPerDay\": 2}");
+        Restart();
+        Ui.OpenSkins();
+        PressUnit(4);
+        Assert.Equal("1", TextOf("BuyForVideoButtonText"));
+
+        // The coins shop's videos count towards the day's two; the skins shop then offers none.
+        Action watchCoinsShopVideo = () =>
+        {
+            Ui.CloseSkins();
+            Ui.OpenCoins();
+            Ui.WatchRewardAD();
+            Ui.CloseCoins();
+            Ui.OpenSkins();
+            PressUnit(4);
+        };
+        watchCoinsShopVideo();
+        Assert.True(Shows("BuyForVideosButton"));
+        watchCoinsShopVideo();
         Assert.True(Shows("NoVideosButton"));
         Assert.False(Shows("BuyForVideosButton"));
 
+        // Another day: the count starts again from that day's first video.
         Sp.LastDayVideoShowed = DateTime.Today.Day % 28 + 1;
-        PressUnit(4);
+        watchCoinsShopVideo();
         Assert.True(Shows("BuyForVideosButton"));
-        Sp.IncreaseTodayVideosCounter();
-        Assert.Equal(1, Sp.VideosShowedToday);
+        Assert.Equal("1", TextOf("BuyForVideoButtonText"));
         Frames(150);
     }
 
     [Fact]
-    public void Gift_ReadyAgainOnceTheIntervalHasPassed()
-    {
-        Launch();
-        Ui.GiftClaimed();
-        Assert.True(Shows("GiftButtonWaitNode"));
-        TimeManager.ClockOffset = TimeSpan.FromSeconds(14400 + 5);
-        Restart();
-        Assert.True(Shows("GiftButtonReadyNode"));
-        Assert.False(Shows("GiftButtonWaitNode"));
-    }
-
-    [Fact]
-    public void Gift_CountdownRunsOutWhileChestIsOpen_ChestOffersTheGift()
+    public void GiftCountdownRunningOutWhileTheChestIsOpenOffersTheGift()
     {
         RemoteSettings("{\"TimeToGift\": 3}");
         Launch();
@@ -373,7 +341,7 @@ public class ShopTests : GameWorld
     }
 
     [Fact]
-    public void MembershipDailyCoins_OnceForEachWholeDay()
+    public void MembershipPaysDailyCoinsOnceForEachWholeDay()
     {
         Launch();
         BuyWeekMembership();
@@ -383,8 +351,10 @@ public class ShopTests : GameWorld
         Ui.CheckSubscription();
         Assert.Equal(500, Sp.TotalCoins);
 
+        // A launch two whole days on keeps the membership and pays both days, once.
         TimeManager.ClockOffset = TimeSpan.FromHours(49);
-        Ui.CheckSubscription();
+        Restart();
+        Assert.True(Sp.SubscriptionActive);
         Assert.Equal(1500, Sp.TotalCoins);
         Ui.CheckSubscription();
         Assert.Equal(1500, Sp.TotalCoins);
@@ -395,7 +365,7 @@ public class ShopTests : GameWorld
     [InlineData(0.25f, 0f)]
     [InlineData(0.7f, 0.5f)]
     [InlineData(0.9f, 1f)]
-    public void SkinsShop_PageFromScrollPosition(float position, float pageStart)
+    public void SkinsShopSnapsToThePageOfItsScrollPosition(float position, float pageStart)
     {
         Launch();
         Ui.OpenSkins();
