@@ -398,7 +398,7 @@ public class EffectsTests : GameWorld
     [Fact]
     public void TapOnAGdprLinkOpensItsAddress()
     {
-        Launch();
+        Launch(firstLaunch: true);
         EngineHost.Touch(new Vector2(540, 400));
         Frames(1);
         Assert.Null(Application.LastOpenedURL);

@@ -38,6 +38,21 @@ public class RunTests : GameWorld
         FramesUntil(() => Sp.gameState == State.GameDead, 60);
     }
 
+    // The revive offer that a crash opens after the bang.
+    private static ReviveController ReviveOffer()
+    {
+        FramesUntil(() => Shows("RevivePopup"), 1);
+        return Scenes.Get<ReviveController>();
+    }
+
+    // Declines the revive offer once its button takes presses, as a player would.
+    private static void Decline()
+    {
+        ReviveController revive = ReviveOffer();
+        FramesUntil(() => Scenes.Get<Button>("NoThanxButton").interactable, 4);
+        revive.NoThanxPressed();
+    }
+
     // ---- a run ----
 
     [Fact]
@@ -126,23 +141,29 @@ public class RunTests : GameWorld
     {
         Launch();
         Random.InitState(3);
+        // Slow vehicles, so some are still crossing when the revive offer is declined.
+        Gm.minSpeedTime = Gm.maxSpeedTime = 20f;
         PlayOneCoinUntilHit();
+        string score = Gm.currentScore.ToString();
         Assert.False(Scenes.Get<SpriteRenderer>("Runner").enabled);
+        Assert.True(Shows("Flasher"));
+        FramesUntil(() => !Shows("Flasher"), 1);
+
+        Decline();
         List<PongEnemyController> fallen = Vehicles;
         Assert.NotEmpty(fallen);
-
-        Frames((int)(Gm.bangShowTime * 60) + 2);
+        Frames(2);
         Assert.All(fallen, v => Assert.True(v.GetComponent<Animator>().GetTrigger("Fall") && !v.GetComponent<Collider2D>().enabled));
         FramesUntil(() => Shows("EndGameNode"), 2);
         FramesUntil(() => Vehicles.Count == 0, 1);
         Assert.False(Shows("Chest"));
-        Assert.Equal("1", TextOf("ScoreCurBackText"));
-        Assert.Equal("1", TextOf("ScoreBestBackText"));
+        Assert.Equal(score, TextOf("ScoreCurBackText"));
+        Assert.Equal(score, TextOf("ScoreBestBackText"));
         Assert.True(Shows("ScoreBackBestLabel"));
 
         Restart();
-        Assert.Equal(1, Sp.BestScore);
-        Assert.Equal(1, Sp.TotalCoins);
+        Assert.Equal(score, Sp.BestScore.ToString());
+        Assert.Equal(score, Sp.TotalCoins.ToString());
     }
 
     // ---- the leaderboard ----
@@ -156,11 +177,13 @@ public class RunTests : GameWorld
 
         Random.InitState(5);
         PlayOneCoinUntilHit();
+        Decline();
         FramesUntil(() => Shows("EndGameNode"), 2);
         Assert.Equal(new long[] { 1 }, Social.ReportedScores("CgkIboard_score"));
 
         // A run that does not beat the best keeps it and reports nothing.
         PlayUntilHit();
+        Decline();
         FramesUntil(() => Shows("EndGameNode"), 2);
         Assert.InRange(Gm.currentScore, 0, 1);
         Assert.False(Shows("ScoreBackBestLabel"));
@@ -170,26 +193,47 @@ public class RunTests : GameWorld
 
     // ---- revive ----
 
-    private ReviveController OpenRevive(int coins)
+    // A run with one coin caught until a crash, then the revive offer with the given coins saved.
+    private ReviveController CrashWithCoins(int coins)
     {
         Launch();
+        PlayOneCoinUntilHit();
         Sp.TotalCoins = coins;
-        Scenes.Find("RevivePopup").SetActive(true);
-        return Scenes.Get<ReviveController>();
+        return ReviveOffer();
     }
 
-    [Fact]
-    public void PayingCoinsRevives()
+    [Theory]
+    [InlineData(false)]
+    [InlineData(true)]
+    public void CrashOffersReviveAndPayingOrAVideoBringsTheRunnerBackRunningWithTheRunsScore(bool video)
     {
-        ReviveController revive = OpenRevive(150);
+        ReviveController revive = CrashWithCoins(150);
+        int score = Gm.currentScore;
         Assert.Equal("100", TextOf("CoinsText"));
         Frames(30);
 
-        revive.ContinueCoinsPressed();
-        Assert.Equal(50, Sp.TotalCoins);
-        Assert.True(Sp.reviveSuccessful && Sp.canContinueAfterRevive);
-        Assert.True(Shows("BackCounter"));
+        if (video)
+        {
+            revive.ContinueVideoPressed();
+        }
+        else
+        {
+            revive.ContinueCoinsPressed();
+        }
+        Assert.Equal(video ? 150 : 50, Sp.TotalCoins);
         Assert.False(Shows("RevivePopup"));
+        Assert.True(Shows("BackCounter"));
+        Frames(60);
+        Assert.Equal(State.GameDead, Sp.gameState);
+
+        FramesUntil(() => Sp.gameState == State.GameRunning, 5);
+        Assert.False(Shows("BackCounter"));
+        Assert.True(Scenes.Get<SpriteRenderer>("Runner").enabled);
+        Assert.Equal(score, Gm.currentScore);
+        float y = Runner.position.y;
+        Frames(10);
+        Assert.NotEqual(y, Runner.position.y);
+        Assert.False(Shows("EndGameNode"));
     }
 
     // ---- the rules these rest on ----
@@ -202,11 +246,13 @@ public class RunTests : GameWorld
         for (int run = 1; run <= 2; run++)
         {
             PlayUntilHit();
+            Decline();
             FramesUntil(() => Shows("EndGameNode"), 2);
             Assert.False(Shows("Chest"));
         }
 
         PlayUntilHit();
+        Decline();
         FramesUntil(() => Shows("Chest"), 2);
         Assert.True(Shows("Chest/ContinueButton") && Shows("VideoIcon"));
         Frames(180);
@@ -238,7 +284,7 @@ public class RunTests : GameWorld
     [Fact]
     public void TooFewCoinsOpensCoinsShopAndHoldsCountdownUntilItCloses()
     {
-        ReviveController revive = OpenRevive(40);
+        ReviveController revive = CrashWithCoins(40);
         Image circle = Scenes.Get<Image>("RevivePopup/CircleImage");
         Frames(30);
         revive.ContinueCoinsPressed();
@@ -264,7 +310,7 @@ public class RunTests : GameWorld
     [Fact]
     public void CountdownDeclinesByItself()
     {
-        OpenRevive(500);
+        CrashWithCoins(500);
         Assert.False(Shows("NoThanxText"));
         int start = Time.frameCount;
         FramesUntil(() => Shows("NoThanxText"), 4);
@@ -274,6 +320,7 @@ public class RunTests : GameWorld
         Assert.True(Sp.canContinueAfterRevive);
         Assert.Equal(500, Sp.TotalCoins);
         Assert.False(Shows("BackCounter"));
+        FramesUntil(() => Shows("EndGameNode"), 2);
     }
 
     [Fact]
@@ -295,6 +342,7 @@ public class RunTests : GameWorld
         // The lanes the test holds have no vehicle to free them: the end of the run does.
         FramesUntil(() => Sp.gameState == State.GameDead, 60);
         Array.Fill(Lanes, true);
+        Decline();
         FramesUntil(() => Shows("EndGameNode"), 3);
         Assert.DoesNotContain(true, Lanes);
     }

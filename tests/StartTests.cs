@@ -37,6 +37,7 @@ public class StartTests : GameWorld
         Restart();
 
         Assert.Equal(2, Sp.SessionCounter);
+        Assert.False(Shows("GDPRText"));
         Assert.False(Sp.NotificationsEnabledByUser);
         Assert.All(_hiddenOnFirstLaunch.Where(name => name != "BuyAdsNodeOff"), name => Assert.True(Shows(name), name));
         Assert.False(Shows("BuyAdsNodeOff"));
