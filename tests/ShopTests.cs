@@ -1,8 +1,10 @@
 // The skins shop, the free gift, the coins shop, the membership and the rewarded video through the
 // start's scenes, then the rules they rest on. Button methods are called as a click on the button would.
 using System;
+using System.Linq;
 using System.Reflection;
 using ELBELIA;
+using SecPlayerPrefs;
 using UnityEngine;
 using UnityEngine.Purchasing;
 using UnityEngine.UI;
@@ -42,6 +44,13 @@ public class ShopTests : GameWorld
     // paid product goes through the verifier, which refuses; then the trusted server's answer.
     private void BuyWeekMembership()
     {
+        PayWeekMembership();
+        Iap.OnVerifySuccess(StoreProduct(Week));
+    }
+
+    // The store paid for the week membership, and the verifier refused it.
+    private void PayWeekMembership()
+    {
         Ui.ShowDiamondMembershipPopup();
         StandardPurchasingModule.TestPaysPurchases = true;
         Member.BuyWeeekPressed();
@@ -50,7 +59,6 @@ public class ShopTests : GameWorld
         Product week = StoreProduct(Week);
         Assert.True(week.hasReceipt);
         Assert.False(Sp.SubscriptionActive);
-        Iap.OnVerifySuccess(week);
     }
 
     // ---- skins shop ----
@@ -267,6 +275,18 @@ public class ShopTests : GameWorld
         FramesUntil(() => TextOf("AllCoinsText") == "500", 3);
     }
 
+    [Fact]
+    public void MembershipThatVerificationRefusedStaysInactiveAtTheNextChecks()
+    {
+        Launch();
+        PayWeekMembership();
+        Ui.OpenCoins();
+        Assert.False(Sp.SubscriptionActive);
+        Restart();
+        Assert.False(Sp.SubscriptionActive);
+        Assert.Equal(0, Sp.TotalCoins);
+    }
+
     // ---- rewarded video ----
 
     [Fact]
@@ -317,8 +337,10 @@ public class ShopTests : GameWorld
         Assert.True(Shows("NoVideosButton"));
         Assert.False(Shows("BuyForVideosButton"));
 
-        // Another day: the count starts again from that day's first video.
-        Sp.LastDayVideoShowed = DateTime.Today.Day % 28 + 1;
+        // Another day: the day saved with the count is then yesterday's, and the count starts
+        // again from that day's first video.
+        Assert.Equal(DateTime.Today.Day, SecurePlayerPrefs.GetInt("LastDayVideoShowed"));
+        SecurePlayerPrefs.SetInt("LastDayVideoShowed", DateTime.Today.AddDays(-1).Day);
         watchCoinsShopVideo();
         Assert.True(Shows("BuyForVideosButton"));
         Assert.Equal("1", TextOf("BuyForVideoButtonText"));
@@ -361,19 +383,28 @@ public class ShopTests : GameWorld
         Frames(150);
     }
 
-    [Theory]
-    [InlineData(0.25f, 0f)]
-    [InlineData(0.7f, 0.5f)]
-    [InlineData(0.9f, 1f)]
-    public void SkinsShopSnapsToThePageOfItsScrollPosition(float position, float pageStart)
+    [Fact]
+    public void SwipeInTheSkinsShopTurnsThePageWithTheSliderSound()
     {
         Launch();
         Ui.OpenSkins();
         ScrollRect scroll = Scenes.Get<ScrollRect>("Scroll");
-        scroll.horizontalNormalizedPosition = position;
-        Shop.OnValueChanged(new Vector2(position, 0));
-        Shop.OnDragEnd();
+        Func<int> slides = () => InAudio.Played.Count(sound => sound == "sliderSoundNode");
+
+        // A drag to the right on the first page stays there.
+        EngineHost.Drag(scroll.gameObject, new Vector2(300, 0), 5);
         Frames(90);
-        Assert.Equal(pageStart, scroll.horizontalNormalizedPosition, 3);
+        Assert.Equal(0f, scroll.horizontalNormalizedPosition);
+        Assert.Equal(0, slides());
+
+        // A slow drag past the middle settles on the next page; a fast one turns one more.
+        EngineHost.Drag(scroll.gameObject, new Vector2(-500, 0), 400);
+        Frames(90);
+        Assert.Equal(0.5f, scroll.horizontalNormalizedPosition, 3);
+        Assert.Equal(1, slides());
+        EngineHost.Drag(scroll.gameObject, new Vector2(-200, 0), 5);
+        Frames(90);
+        Assert.Equal(1f, scroll.horizontalNormalizedPosition, 3);
+        Assert.Equal(2, slides());
     }
 }

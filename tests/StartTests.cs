@@ -5,6 +5,7 @@ using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 using Assets.SimpleAndroidNotifications;
+using ELBELIA;
 using UnityEngine;
 using UnityEngine.SceneManagement;
 using UnityEngine.UI;
@@ -147,6 +148,16 @@ public class StartTests : GameWorld
         Ui.SoundPressed();
         Ui.PlayBtnSound();
         Assert.Equal("buttonSoundNode", InAudio.Played.Last());
+
+        // While a fullscreen ad is open no effect plays; after it closes they play again.
+        heard = InAudio.Played.Count;
+        Action pressDuringAd = Ui.PlayBtnSound;
+        AdsManager.OnFullscreenStarted += pressDuringAd;
+        AdsManager.Instance.StartAdAtPlace("p_game_over");
+        AdsManager.OnFullscreenStarted -= pressDuringAd;
+        Assert.Equal(heard, InAudio.Played.Count);
+        Ui.PlayBtnSound();
+        Assert.Equal(heard + 1, InAudio.Played.Count);
     }
 
     [Fact]
