@@ -17,7 +17,7 @@ namespace DG.Tweening
 
     public static class DOVirtual
     {
-        public static Tween DelayedCall(float delay, TweenCallback callback, bool ignoreTimeScale = true)
+        public static Tween DelayedCall(float delay, TweenCallback callback)
         {
             var tween = new Tweener(null, 0f, tw => null);
             tween.Delay = Math.Max(0f, delay);
@@ -227,14 +227,9 @@ namespace DG.Tweening
             return tween;
         }
 
-        public static int DOKill(this Component target, bool complete = false)
+        public static int DOKill(this Component target)
         {
-            return TweenManager.KillByTarget(target, complete);
-        }
-
-        public static int DOKill(this Material target, bool complete = false)
-        {
-            return TweenManager.KillByTarget(target, complete);
+            return TweenManager.KillByTarget(target);
         }
     }
 }

@@ -32,18 +32,11 @@ namespace DG.Tweening
         private bool _begun;
         private bool _done;
 
+        // The game only kills without completing: complete is taken and not used.
         public void Kill(bool complete = false)
         {
             if (Killed)
             {
-                return;
-            }
-
-            if (complete)
-            {
-                EnsureBegun();
-                Render(Duration);
-                Finish();
                 return;
             }
 
@@ -336,14 +329,14 @@ namespace DG.Tweening
             _tweens.Add(tween);
         }
 
-        internal static int KillByTarget(object target, bool complete)
+        internal static int KillByTarget(object target)
         {
             int count = 0;
             foreach (Tween tween in _tweens.ToArray())
             {
                 if (!tween.Killed && tween.Owner == null && ReferenceEquals(tween.Target, target))
                 {
-                    tween.Kill(complete);
+                    tween.Kill();
                     count++;
                 }
             }

@@ -1,5 +1,5 @@
-// Stand-in for the Google Play Games plug-in: activating it puts the sign-in stand-in (Social)
-// in place; the platform is supported.
+// Stand-in for the Google Play Games plug-in: Activate only prints (Social signs in without it);
+// DebugLogEnabled is kept as set; the platform is supported.
 using UnityEngine;
 
 namespace GooglePlayGames

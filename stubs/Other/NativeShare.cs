@@ -4,8 +4,7 @@ using UnityEngine;
 
 public static class NativeShare
 {
-    public sealed record Request(string Body, string FilePath, string Url, string Subject, string MimeType,
-        bool Chooser, string ChooserText);
+    public sealed record Request(string Body, string FilePath);
 
     // Test hook: the last share request, or null.
     public static Request LastShare { get; private set; }
@@ -13,7 +12,7 @@ public static class NativeShare
     public static void Share(string body, string filePath, string url, string subject, string mimeType,
         bool chooser, string chooserText)
     {
-        LastShare = new Request(body, filePath, url, subject, mimeType, chooser, chooserText);
+        LastShare = new Request(body, filePath);
         Debug.Log("Share: \"" + body + "\" file " + filePath + " url " + url + " (" + mimeType + ")");
     }
 }

@@ -13,8 +13,7 @@ namespace Assets.SimpleAndroidNotifications
 
     public static class NotificationManager
     {
-        public sealed record Pending(int Id, TimeSpan Delay, string Title, string Message, Color Color,
-            NotificationIcon Icon);
+        public sealed record Pending(TimeSpan Delay, string Message);
 
         private static readonly List<Pending> _pending = new List<Pending>();
         private static int _lastId;
@@ -25,9 +24,9 @@ namespace Assets.SimpleAndroidNotifications
         public static int SendWithAppIcon(TimeSpan delay, string title, string message, Color smallIconColor,
             NotificationIcon smallIcon = NotificationIcon.Bell)
         {
-            _pending.Add(new Pending(++_lastId, delay, title, message, smallIconColor, smallIcon));
+            _pending.Add(new Pending(delay, message));
             Debug.Log("Notification in " + delay + ": " + title + ": " + message);
-            return _lastId;
+            return ++_lastId;
         }
 
         public static void CancelAll()

@@ -46,17 +46,6 @@ namespace SimpleJSON
         // A missing entry reads as an empty node (AsInt 0), as SimpleJSON's lazy nodes do.
         public virtual JSONNode this[int index] => new JSONNode(default);
 
-        public JSONNode this[string key]
-        {
-            get
-            {
-                JsonElement value;
-                return _element.ValueKind == JsonValueKind.Object && _element.TryGetProperty(key, out value)
-                    ? From(value)
-                    : new JSONNode(default);
-            }
-        }
-
         internal static JSONNode From(JsonElement element)
         {
             return element.ValueKind == JsonValueKind.Array ? new JSONArray(element) : new JSONNode(element);

@@ -21,39 +21,23 @@ namespace UnityEngine
     [AttributeUsage(AttributeTargets.Field, AllowMultiple = true)]
     public class HeaderAttribute : PropertyAttribute
     {
-        public readonly string header;
-
         public HeaderAttribute(string header)
         {
-            this.header = header;
         }
     }
 
     [AttributeUsage(AttributeTargets.Field, AllowMultiple = true)]
     public class SpaceAttribute : PropertyAttribute
     {
-        public readonly float height;
-
-        public SpaceAttribute() : this(8f)
-        {
-        }
-
-        public SpaceAttribute(float height)
-        {
-            this.height = height;
-        }
     }
 
-    /// <summary>Recorded only: AddComponent does not add the required components here.</summary>
+    /// <summary>AddComponent does not add the required components here.</summary>
     [AttributeUsage(AttributeTargets.Class, AllowMultiple = true)]
     public sealed class RequireComponent : Attribute
     {
         public RequireComponent(Type requiredComponent)
         {
-            RequiredType = requiredComponent;
         }
-
-        public Type RequiredType { get; }
     }
 }
 
@@ -64,9 +48,6 @@ namespace UnityEngine.Serialization
     {
         public FormerlySerializedAs(string oldName)
         {
-            this.oldName = oldName;
         }
-
-        public string oldName { get; }
     }
 }

@@ -8,17 +8,11 @@ namespace UnityEngine
 {
     public class Camera : Behaviour
     {
-        private float? _aspect;
-
         public bool orthographic { get; set; } = true;
         public float orthographicSize { get; set; } = 5f;
 
-        /// <summary>Screen.width / Screen.height unless set.</summary>
-        public float aspect
-        {
-            get => _aspect ?? (float)Screen.width / Screen.height;
-            set => _aspect = value;
-        }
+        /// <summary>Screen.width / Screen.height.</summary>
+        public float aspect => (float)Screen.width / Screen.height;
 
         /// <summary>The first enabled camera on an active object tagged "MainCamera".</summary>
         public static Camera main => EngineHost._cameras.Find(cam =>
@@ -169,7 +163,6 @@ namespace UnityEngine
     public class SpriteRenderer : Renderer
     {
         public Sprite sprite { get; set; }
-        public Color color { get; set; } = Color.white;
 
         /// <summary>The sprite's size times the world scale, around the object's position.</summary>
         public override Bounds bounds
@@ -203,25 +196,16 @@ namespace UnityEngine
         public Bounds bounds => new Bounds(Vector3.zero, _size);
     }
 
-    /// <summary>Named colour and float properties, kept as set.</summary>
+    /// <summary>Named colour properties, kept as set; float properties are not kept (nothing reads them).</summary>
     public class Material : Object
     {
         private readonly Dictionary<string, Color> _colors = new Dictionary<string, Color>();
-        private readonly Dictionary<string, float> _floats = new Dictionary<string, float>();
 
         public Material(string name = "Material") => this.name = name;
 
         public Material(Material source) : this(source.name)
         {
             _colors = new Dictionary<string, Color>(source._colors);
-            _floats = new Dictionary<string, float>(source._floats);
-        }
-
-        /// <summary>"_Color"; white until set.</summary>
-        public Color color
-        {
-            get => _colors.TryGetValue("_Color", out Color c) ? c : Color.white;
-            set => _colors["_Color"] = value;
         }
 
         public void SetColor(string property, Color value) => _colors[property] = value;
@@ -229,18 +213,18 @@ namespace UnityEngine
         /// <summary>The colour set under that name, else (0, 0, 0, 0).</summary>
         public Color GetColor(string property) => _colors.TryGetValue(property, out Color c) ? c : default;
 
-        public void SetFloat(string property, float value) => _floats[property] = value;
-        public float GetFloat(string property) => _floats.TryGetValue(property, out float f) ? f : 0f;
+        public void SetFloat(string property, float value)
+        {
+        }
     }
 
     /// <summary>Every enabled box counts as a trigger here (isTrigger is kept only).</summary>
     public class Collider2D : Behaviour
     {
         public bool isTrigger { get; set; }
-        public Vector2 offset { get; set; }
     }
 
-    /// <summary>A box in world space: around position + offset * scale, size * scale (rotation ignored).</summary>
+    /// <summary>A box in world space: around the position, size * scale (rotation ignored).</summary>
     public class BoxCollider2D : Collider2D
     {
         public Vector2 size { get; set; } = Vector2.one;
@@ -250,7 +234,7 @@ namespace UnityEngine
             get
             {
                 Vector3 s = transform.lossyScale;
-                return new Bounds(transform.position + new Vector3(offset.x * s.x, offset.y * s.y),
+                return new Bounds(transform.position,
                     new Vector3(Math.Abs(size.x * s.x), Math.Abs(size.y * s.y)));
             }
         }
@@ -258,9 +242,7 @@ namespace UnityEngine
 
     public enum RenderMode
     {
-        ScreenSpaceOverlay,
-        ScreenSpaceCamera,
-        WorldSpace
+        ScreenSpaceOverlay
     }
 
     public class Canvas : Behaviour

@@ -35,7 +35,6 @@ namespace UnityEngine
 
         public Transform transform => _transform;
         public string tag { get; set; } = "Untagged";
-        public int layer { get; set; }
         public bool activeSelf => _activeSelf;
 
         public bool activeInHierarchy
@@ -52,8 +51,6 @@ namespace UnityEngine
                 return !_destroyed;
             }
         }
-
-        public bool CompareTag(string tag) => this.tag == tag;
 
         /// <summary>Objects that become active or inactive in the hierarchy (children too) get OnEnable
         /// or OnDisable; Awake comes first on a first activation.</summary>
@@ -124,19 +121,6 @@ namespace UnityEngine
 
         public Component GetComponent(Type type) => _components.Find(type.IsInstanceOfType);
 
-        public T[] GetComponents<T>()
-        {
-            var list = new List<T>();
-            foreach (Component c in _components)
-            {
-                if (c is T t)
-                {
-                    list.Add(t);
-                }
-            }
-            return list.ToArray();
-        }
-
         public T GetComponentInParent<T>()
         {
             for (Transform t = _transform; t != null; t = t._parent)
@@ -154,7 +138,13 @@ namespace UnityEngine
             var list = new List<T>();
             if (includeInactive || activeInHierarchy)
             {
-                list.AddRange(GetComponents<T>());
+                foreach (Component c in _components)
+                {
+                    if (c is T t)
+                    {
+                        list.Add(t);
+                    }
+                }
                 foreach (Transform child in _transform._children)
                 {
                     list.AddRange(child._gameObject.GetComponentsInChildren<T>(includeInactive));
@@ -203,17 +193,10 @@ namespace UnityEngine
             set => _gameObject.name = value;
         }
 
-        public string tag
-        {
-            get => _gameObject.tag;
-            set => _gameObject.tag = value;
-        }
+        public string tag => _gameObject.tag;
 
         public bool CompareTag(string tag) => _gameObject.tag == tag;
         public T GetComponent<T>() => _gameObject.GetComponent<T>();
-        public Component GetComponent(Type type) => _gameObject.GetComponent(type);
-        public T[] GetComponents<T>() => _gameObject.GetComponents<T>();
-        public T GetComponentInParent<T>() => _gameObject.GetComponentInParent<T>();
         public T[] GetComponentsInChildren<T>(bool includeInactive = false) =>
             _gameObject.GetComponentsInChildren<T>(includeInactive);
 
@@ -277,7 +260,5 @@ namespace UnityEngine
         public void CancelInvoke() => EngineHost.CancelInvokes(this, null);
         public void CancelInvoke(string methodName) => EngineHost.CancelInvokes(this, methodName);
         public bool IsInvoking(string methodName) => EngineHost.IsInvoking(this, methodName);
-
-        public static void print(object message) => Debug.Log(message);
     }
 }

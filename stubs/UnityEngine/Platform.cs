@@ -1,5 +1,8 @@
 // Stand-in for Unity's engine core: the device side (Time, Input, Screen, Application, Debug).
-// What a device would tell is a setting here, as the contract says.
+// Time and touches come from EngineHost's frames. Some answers are fixed: the screen is 1080 x 1920,
+// no splash screen shows, there is no advertising id and this is a development build. The network
+// state is a setting (reachable over a local network until set); the data folder and the product's
+// name and identifier come from the GAME_* environment variables (see README).
 using System;
 using System.IO;
 
@@ -42,14 +45,13 @@ namespace UnityEngine
 
     public static class Screen
     {
-        public static int width { get; set; } = 1080;
-        public static int height { get; set; } = 1920;
+        public static int width => 1080;
+        public static int height => 1920;
     }
 
     public enum NetworkReachability
     {
         NotReachable,
-        ReachableViaCarrierDataNetwork,
         ReachableViaLocalAreaNetwork
     }
 

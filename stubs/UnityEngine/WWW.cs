@@ -1,5 +1,6 @@
 // Stand-in for Unity's WWW: a real HTTP POST through the framework's HttpClient, run in the
-// background; isDone turns true when the answer (or the failure) is in.
+// background; isDone turns true when the answer is in (its body is the text, whatever the status)
+// or the request failed (the text stays empty).
 using System;
 using System.Collections.Generic;
 using System.Net.Http;
@@ -13,18 +14,14 @@ namespace UnityEngine
 
         private readonly Task _request;
         private string _text = string.Empty;
-        private string _error;
 
         public WWW(string url, byte[] postData, Dictionary<string, string> headers)
         {
-            this.url = url;
             _request = PostAsync(url, postData, headers);
         }
 
-        public string url { get; }
         public bool isDone => _request.IsCompleted;
         public string text => isDone ? _text : string.Empty;
-        public string error => isDone ? _error : null;
 
         private async Task PostAsync(string url, byte[] postData, Dictionary<string, string> headers)
         {
@@ -45,15 +42,10 @@ namespace UnityEngine
                 using (HttpResponseMessage response = await _client.SendAsync(message).ConfigureAwait(false))
                 {
                     _text = await response.Content.ReadAsStringAsync().ConfigureAwait(false);
-                    if (!response.IsSuccessStatusCode)
-                    {
-                        _error = (int)response.StatusCode + " " + response.ReasonPhrase;
-                    }
                 }
             }
-            catch (Exception e)
+            catch (Exception)
             {
-                _error = e.Message;
             }
         }
     }

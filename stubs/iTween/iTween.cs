@@ -14,12 +14,7 @@ public class iTween : MonoBehaviour
         linear,
         easeInQuad,
         easeOutQuad,
-        easeOutCubic,
-        easeInSine,
-        easeOutSine,
-        easeOutExpo,
-        easeOutBack,
-        easeOutElastic
+        easeOutBack
     }
 
     private enum Kind
@@ -146,11 +141,9 @@ public class iTween : MonoBehaviour
         return value == null ? fallback : Convert.ToSingle(value);
     }
 
-    // The target vector: a Vector3 (or a Transform's) under vectorKey, then single axes x, y, z.
-    private Vector3 Goal(Vector3 start, string vectorKey, Func<Transform, Vector3> fromTransform)
+    // The target vector: the given one with the single axes x, y, z put in.
+    private Vector3 Goal(Vector3 goal)
     {
-        object value = Arg(vectorKey, _args);
-        Vector3 goal = value is Transform ? fromTransform((Transform)value) : value is Vector3 ? (Vector3)value : start;
         goal.x = Number("x", _args, goal.x);
         goal.y = Number("y", _args, goal.y);
         goal.z = Number("z", _args, goal.z);
@@ -163,14 +156,14 @@ public class iTween : MonoBehaviour
         {
             case Kind.MoveTo:
                 _from = transform.position;
-                _to = Goal(_from, "position", t => t.position);
+                _to = Goal(Arg("position", _args) as Vector3? ?? _from);
                 break;
             case Kind.MoveBy:
-                _to = Goal(Vector3.zero, "amount", t => t.position);
+                _to = Goal(Vector3.zero);
                 break;
             case Kind.ScaleTo:
                 _from = transform.localScale;
-                _to = Goal(_from, "scale", t => t.localScale);
+                _to = Goal(Arg("scale", _args) as Vector3? ?? _from);
                 break;
         }
     }
