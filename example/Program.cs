@@ -80,11 +80,12 @@ public static class Program
         Member(command, args);
     }
 
+    private static readonly string[] _hostActions =
+        { "EngineHost.PointerDown", "EngineHost.PointerUp", "EngineHost.SendPointerEvent", "Random.InitState" };
+
     // [Object/]Type.member[.member...] [args]: calls a method, or prints a field or property, of the
     // scene's component of that type (or of the type itself when static). Only what a host does is
     // called: see MayCall.
-    private static readonly string[] _hostActions =
-        { "EngineHost.PointerDown", "EngineHost.PointerUp", "EngineHost.SendPointerEvent", "Random.InitState" };
     private static void Member(string command, string[] args)
     {
         int slash = command.LastIndexOf('/');
@@ -116,11 +117,12 @@ public static class Program
             Console.WriteLine(command + " = " + Format(value));
             return;
         }
-        if (!methods.Any(m => MayCall(type, m)))
+        MethodInfo[] callable = methods.Where(m => MayCall(type, m)).ToArray();
+        if (callable.Length == 0)
         {
             throw new ArgumentException(type.Name + "." + name + " is not the host's to call");
         }
-        foreach (MethodInfo method in methods.Where(m => MayCall(type, m)))
+        foreach (MethodInfo method in callable)
         {
             ParameterInfo[] parameters = method.GetParameters();
             if (args.Length > parameters.Length || parameters.Skip(args.Length).Any(p => !p.IsOptional))

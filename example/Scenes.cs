@@ -239,13 +239,14 @@ public static class Scenes
         GameObject flasher = Ui("Flasher", root, 0, 0, 1080, 1920, typeof(Image), typeof(FlasherController));
         Set(flasher.GetComponent<FlasherController>(), "_image", flasher.GetComponent<Image>());
         Wire(mgm, "_uiController", ui, "_revivePopup", revive, "_flasher", flasher, "_backCounter", back);
+        TMP_Text gdpr = Ui("GDPRText", main.transform, 0, -800, 1000, 120, typeof(TextMeshProUGUI)).GetComponent<TMP_Text>();
 
         Wire(ui, "_mainGameManager", mgm, "_anim", canvas.GetComponent<Animator>(), "_coinsIconPrefab", coinIcon,
             "_flyingCharPrefab", flyingChar, "_backCounter", back, "_mainNode", main, "_skinsShopNode", skins,
             "_skinsShopController", skins.GetComponent<SkinsShopController>(), "_settingsPopupNode", settings,
             "_inAppShopNode", shop, "_chestNodeController", chest.GetComponent<ChestNodeController>(),
             "_connectingNode", connecting, "_diamodMembershipPopup", membership, "_endGameNode", end,
-            "_GDPRText", Ui("GDPRText", main.transform, 0, -800, 1000, 120, typeof(TextMeshProUGUI)).GetComponent<TMP_Text>());
+            "_GDPRText", gdpr);
         Fill(ui, main.transform,
             "_endGameNode: _scorePongNode _vectoryStoryNode _defeatStoryNode scoreBackBestLabel",
             "_scorePongNode: scoreBestBackText scoreCurBackText", "_vectoryStoryNode: _victoryText",
@@ -256,7 +257,7 @@ public static class Scenes
             "_inAppShopNode: videoAmmountText shopAmmountText shopCostText shopCoinsBtnTR watchVideoBtnTR _removeAdsBtn",
             "_inAppShopNode: _removeAdsText _watchVideoButton _coinsBtnCopy",
             "_coinsBtnCopy: _coinsNumberBtnCopy", "_skinsShopNode: mainSkinImg", "_playButton: _playText");
-        Link((TMP_Text)GetField(ui, "_GDPRText"), mgm.OnLinkSelection);
+        Link(gdpr, mgm.OnLinkSelection);
 
         GameObject play = ((Button)GetField(ui, "_playButton")).gameObject;
         Wire(play.AddComponent<BtnScaleScript>(), "_objectsToScale", new[] { play.transform }, "_scaleOffset", 0.9f,
@@ -286,7 +287,7 @@ public static class Scenes
         BuildSkinsShop(skins, ui);
 
         foreach (GameObject popup in new[] { settings, skins, shop, chest, connecting, membership, end, revive, back, flasher,
-            ((TMP_Text)GetField(ui, "_GDPRText")).gameObject })
+            gdpr.gameObject })
         {
             popup.SetActive(false);
         }

@@ -56,7 +56,6 @@ namespace UnityEngine.UI
     {
     }
 
-    /// <summary>Keeps its position and velocity.</summary>
     /// <summary>Scrolls horizontally: a drag moves the position by the pointer's travel over the
     /// scrollable width (the content's less the view's), clamped to 0..1, and sets velocity to the
     /// step's speed in pixels per second; there is no inertia after release.</summary>
