@@ -60,10 +60,10 @@ public class BigRedGuyController : MonoBehaviour
 	float GetCurrentSpeed(float distance)
 	{
 		// Distance maps to progress 0 at _maxDistance and 1 at _minDistance, e.g. 8 with defaults
-		// gives (10 - 8) / 3.9 ≈ 0.51; values outside that range are passed to the ease unclamped.
+		// gives (10 - 8) / 3.9 ≈ 0.51; values outside that range are clamped to it.
 		var length = _maxDistance - _minDistance;
 		var currLength = _maxDistance - distance;
-		var part = currLength / length;
+		var part = Mathf.Clamp01(currLength / length);
 
 		var eval = DOVirtual.EasedValue(_maxSpeed, _minSpeed, part, _speedEase);
 		return eval;

@@ -172,7 +172,7 @@ public class ChestNodeController : MonoBehaviour
     {
         // Coin gifts are positive values. Anything else means a character gift chosen in
         // SwitchToShowGift.
-        if (_currentGift >= 0)
+        if (_currentGift > 0)
         {
             MyDebug.Log("Chest: Coins from gift " + _currentGift);
 

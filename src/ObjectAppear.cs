@@ -103,7 +103,7 @@ public class ObjectAppear : MonoBehaviour
 			iTween.MoveBy (innerSprite, iTween.Hash("y", diff,  "time", t,   "easetype", "easeOutQuad"));
             // The second move waits t seconds so it starts when the lift ends and returns the
             // sprite where it began; scripts are turned on only after that.
-            iTween.MoveBy (innerSprite, iTween.Hash("y", -diff, "time", t,   "easetype", "easeInQuad", "delay", t, "oncomplete", "DisableAnimatingFlag"));
+            iTween.MoveBy (innerSprite, iTween.Hash("y", -diff, "time", t,   "easetype", "easeInQuad", "delay", t, "oncomplete", "DisableAnimatingFlag", "oncompletetarget", gameObject));
 		}
 		else
 			DisableAnimatingFlag ();

@@ -58,9 +58,7 @@ public class RotateInfinit : MonoBehaviour
 		}
 		else
 		{
-			// Here degreesSecond is applied per frame, not per second, so speed depends on the
-			// frame rate.
-			transform.Rotate(new Vector3(0, 0, degreesSecond * Mathf.Sin(Time.time)));
+			transform.Rotate(new Vector3(0, 0, degreesSecond * Mathf.Sin(Time.time) * Time.deltaTime));
 		}
 	}
 }

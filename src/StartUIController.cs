@@ -676,7 +676,8 @@ public class StartUIController : MonoBehaviour
             _giftButtonWaitNode.SetActive(false);
 
             // The coroutine is started and stopped by its name, so StopCoroutine in the other
-            // branch can end it. Calling this again while the gift is ready starts another copy.
+            // branch can end it. Calling this again while the gift is ready restarts the one copy.
+            StopCoroutine("GiftButtonColorAnimateCorutine");
             StartCoroutine("GiftButtonColorAnimateCorutine");
         }
         else

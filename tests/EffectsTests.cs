@@ -251,13 +251,18 @@ public class EffectsTests : GameWorld
         Near(new Vector3(2, 0, 0), parts["circle"].transform.position);
     }
 
-    private GameObject BuildScore()
+    private GameObject BuildScore(bool innerBounce = false)
     {
         Launch();
         return Build("Score", null, go =>
         {
             go.transform.position = new Vector3(0, -20, 0);
             ObjectAppear appear = go.GetComponent<ObjectAppear>();
+            if (innerBounce)
+            {
+                appear.innerSprite = Child(go, "Inner", 0, 0);
+                appear.easeBackOutInnerSpr = true;
+            }
             appear.normPosInPortrait = new Vector2(0.5f, 0.9f);
             appear.whatToEnable = new MonoBehaviour[] { go.GetComponent<OneTimeScaler>() };
             go.GetComponent<OneTimeScaler>().enabled = false;
@@ -293,6 +298,18 @@ public class EffectsTests : GameWorld
         score.Disappear();
         Frames(32);
         Near(new Vector3(0, -20, 0), go.transform.position);
+    }
+
+    [Fact]
+    public void ScoreWithAnInnerBounceTurnsItsScriptsOnOnceTheBounceEnds()
+    {
+        GameObject go = BuildScore(innerBounce: true);
+        Frames(1);
+
+        go.GetComponent<ScoreController>().Appear();
+        Frames(45);
+
+        Assert.True(go.GetComponent<OneTimeScaler>().enabled);
     }
 
     [Fact]
@@ -382,7 +399,7 @@ public class EffectsTests : GameWorld
 
         Ui.PlayButtonPressed();
         Frames(1);
-        foreach ((float gap, float step) in new[] { (10f, 3f / 60), (6.1f, 0f) })
+        foreach ((float gap, float step) in new[] { (10f, 3f / 60), (6.1f, 0f), (3f, 0f) })
         {
             t.position = runner.position - new Vector3(0, gap, 0);
             float y = t.position.y;

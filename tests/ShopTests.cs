@@ -120,6 +120,7 @@ public class ShopTests : GameWorld
     [Theory]
     [InlineData("[120]", false, 120)]
     [InlineData("[-1]", false, 0)]
+    [InlineData("[0]", false, 0)]
     [InlineData("[-1, 80]", true, 80)]
     public void ReadyGiftOpensChestWhoseClaimPaysCoinsOrOpensTheChestCharacter(string giftValues, bool pirateOpenedBefore, int coins)
     {
