@@ -1,4 +1,3 @@
-using System;
 using DG.Tweening;
 using ELBELIA;
 using TMPro;
@@ -86,20 +85,20 @@ public class SkinsShopController : MonoBehaviour
 		{
 			return;
 		}
-		int num = (this._sp.chars[this._selectedUnitGlobalIndex].priceTier == StatePersister.PriceTier.HighPrice) ? this._sp.HighPriceTier : this._sp.LowPriceTier;
+		int price = (this._sp.chars[this._selectedUnitGlobalIndex].priceTier == StatePersister.PriceTier.HighPrice) ? this._sp.HighPriceTier : this._sp.LowPriceTier;
 		// Not enough coins opens the coin store instead; nothing is spent.
-		if (this._sp.TotalCoins >= num)
+		if (this._sp.TotalCoins >= price)
 		{
 			Toolbox.Instance.soundManager.PlayButtonSound();
 			// Coins are deducted before the character opens and is made current, so both the
 			// balance and the unlock are changed in the same press.
-			this._sp.TotalCoins -= num;
+			this._sp.TotalCoins -= price;
 			this._sp.OpenChar(this._sp.chars[this._selectedUnitGlobalIndex].name);
 			this._sp.CurrentCharIndex = this._selectedUnitGlobalIndex;
 			this.MarkAllOpenedChestChars();
 			this.UpdateShopUnits(false);
 			this._uiController.UpdateSkinButtonAfterSelect();
-			this._uiController.SpendCoins(num);
+			this._uiController.SpendCoins(price);
 			return;
 		}
 		this._uiController.OpenCoins();
@@ -109,7 +108,7 @@ public class SkinsShopController : MonoBehaviour
 	{
 		if (AdsManager.Instance.IsRewardedAdAvailable(null))
 		{
-			AdsManager.Instance.StartRewardedAd(new Action<string, bool>(this.OnVideoViewed));
+			AdsManager.Instance.StartRewardedAd(this.OnVideoViewed);
 		}
 	}
 
@@ -168,8 +167,8 @@ public class SkinsShopController : MonoBehaviour
 				// every other refresh clears them.
 				if (markAvailableForCoins && !this._charUnitsBlock0[i].Opened && this._sp.chars[globalIndex].howToGet == StatePersister.HowToGet.ForCoins && !this._sp.chars[globalIndex].openedFromStart)
 				{
-					int num = (this._sp.chars[globalIndex].priceTier == StatePersister.PriceTier.LowPrice) ? this._sp.LowPriceTier : this._sp.HighPriceTier;
-					if (this._sp.TotalCoins >= num)
+					int price = (this._sp.chars[globalIndex].priceTier == StatePersister.PriceTier.LowPrice) ? this._sp.LowPriceTier : this._sp.HighPriceTier;
+					if (this._sp.TotalCoins >= price)
 					{
 						this._charUnitsBlock0[i].EnableKlichnik();
 					}
@@ -178,24 +177,24 @@ public class SkinsShopController : MonoBehaviour
 		}
 		for (int j = 0; j < this._charUnitsBlock1.Length; j++)
 		{
-			int globalIndex2 = this._charUnitsBlock1[j].globalIndex;
-			if (globalIndex2 >= 0)
+			int globalIndex = this._charUnitsBlock1[j].globalIndex;
+			if (globalIndex >= 0)
 			{
-				this._charUnitsBlock1[j].Selected = (globalIndex2 == this._selectedUnitGlobalIndex);
-				this._charUnitsBlock1[j].Current = (globalIndex2 == this._sp.CurrentCharIndex);
-				this._charUnitsBlock1[j].Opened = (this._sp.IfCharOpened(this._sp.chars[globalIndex2].name) || this._uiController.debugOpenAllChars);
+				this._charUnitsBlock1[j].Selected = (globalIndex == this._selectedUnitGlobalIndex);
+				this._charUnitsBlock1[j].Current = (globalIndex == this._sp.CurrentCharIndex);
+				this._charUnitsBlock1[j].Opened = (this._sp.IfCharOpened(this._sp.chars[globalIndex].name) || this._uiController.debugOpenAllChars);
 			}
 		}
 		for (int k = 0; k < this._charUnitsBlock2.Length; k++)
 		{
-			int globalIndex3 = this._charUnitsBlock2[k].globalIndex;
-			if (globalIndex3 >= 0)
+			int globalIndex = this._charUnitsBlock2[k].globalIndex;
+			if (globalIndex >= 0)
 			{
-				this._charUnitsBlock2[k].Selected = (globalIndex3 == this._selectedUnitGlobalIndex);
-				this._charUnitsBlock2[k].Current = (globalIndex3 == this._sp.CurrentCharIndex);
-				this._charUnitsBlock2[k].Opened = (this._sp.IfCharOpened(this._sp.chars[globalIndex3].name) || this._uiController.debugOpenAllChars);
+				this._charUnitsBlock2[k].Selected = (globalIndex == this._selectedUnitGlobalIndex);
+				this._charUnitsBlock2[k].Current = (globalIndex == this._sp.CurrentCharIndex);
+				this._charUnitsBlock2[k].Opened = (this._sp.IfCharOpened(this._sp.chars[globalIndex].name) || this._uiController.debugOpenAllChars);
 				// Page 2 badges opened characters not yet tapped while the global flag is set.
-				if (this._sp.MustShowKlichnikForChar && !this._sp.IfChestCharTapped(globalIndex3) && this._charUnitsBlock2[k].Opened)
+				if (this._sp.MustShowKlichnikForChar && !this._sp.IfChestCharTapped(globalIndex) && this._charUnitsBlock2[k].Opened)
 				{
 					this._charUnitsBlock2[k].EnableKlichnik();
 				}
@@ -241,8 +240,8 @@ public class SkinsShopController : MonoBehaviour
 		if (charInfo.howToGet == StatePersister.HowToGet.ForCoins)
 		{
 			this._buyButton.SetActive(true);
-			int num = (this._sp.chars[this._selectedUnitGlobalIndex].priceTier == StatePersister.PriceTier.HighPrice) ? this._sp.HighPriceTier : this._sp.LowPriceTier;
-			this._buyButtonText.text = num.ToString();
+			int price = (this._sp.chars[this._selectedUnitGlobalIndex].priceTier == StatePersister.PriceTier.HighPrice) ? this._sp.HighPriceTier : this._sp.LowPriceTier;
+			this._buyButtonText.text = price.ToString();
 			return;
 		}
 		if (charInfo.howToGet == StatePersister.HowToGet.ForVideo)
@@ -292,22 +291,22 @@ public class SkinsShopController : MonoBehaviour
 
 	private void PrepareShopUnits()
 	{
-		int num = 0;
-		int num2 = 0;
-		int num3 = 0;
+		int block0Index = 0;
+		int block1Index = 0;
+		int block2Index = 0;
 		for (int i = 0; i < this._sp.chars.Length; i++)
 		{
 			StatePersister.CharInfo charInfo = this._sp.chars[i];
 			// This pass only places random-pick characters; the next loop places the others,
-			// counting on from num.
+			// counting on from block0Index.
 			if (charInfo.ability == StatePersister.CharAbility.RandomChar)
 			{
 				// Random-pick characters claim the first slots of page 0 ahead of the rest. More
 				// of them than page 0 has slots throws an index error.
-				ShopUnit shopUnit = this._charUnitsBlock0[num];
+				ShopUnit shopUnit = this._charUnitsBlock0[block0Index];
 				shopUnit.globalIndex = i;
 				shopUnit.icon = charInfo.shopSprite;
-				num++;
+				block0Index++;
 				shopUnit.shopGroup = 0;
 				if (this._sp.CurrentCharIndex == i)
 				{
@@ -321,42 +320,42 @@ public class SkinsShopController : MonoBehaviour
 		// slot. Slots fill page 0, then 1, then 2; entries beyond all slots get none.
 		for (int j = 0; j < this._sp.chars.Length - 1; j++)
 		{
-			StatePersister.CharInfo charInfo2 = this._sp.chars[j];
-			ShopUnit shopUnit2 = null;
-			if (num < this._charUnitsBlock0.Length)
+			StatePersister.CharInfo charInfo = this._sp.chars[j];
+			ShopUnit shopUnit = null;
+			if (block0Index < this._charUnitsBlock0.Length)
 			{
-				shopUnit2 = this._charUnitsBlock0[num];
-				num++;
-				shopUnit2.shopGroup = 0;
+				shopUnit = this._charUnitsBlock0[block0Index];
+				block0Index++;
+				shopUnit.shopGroup = 0;
 			}
-			else if (num2 < this._charUnitsBlock1.Length)
+			else if (block1Index < this._charUnitsBlock1.Length)
 			{
-				shopUnit2 = this._charUnitsBlock1[num2];
-				num2++;
-				shopUnit2.shopGroup = 1;
+				shopUnit = this._charUnitsBlock1[block1Index];
+				block1Index++;
+				shopUnit.shopGroup = 1;
 			}
-			else if (num3 < this._charUnitsBlock2.Length)
+			else if (block2Index < this._charUnitsBlock2.Length)
 			{
-				shopUnit2 = this._charUnitsBlock2[num3];
-				num3++;
-				shopUnit2.shopGroup = 2;
+				shopUnit = this._charUnitsBlock2[block2Index];
+				block2Index++;
+				shopUnit.shopGroup = 2;
 			}
-			if (shopUnit2 != null)
+			if (shopUnit != null)
 			{
-				shopUnit2.icon = charInfo2.shopSprite;
-				shopUnit2.globalIndex = j;
-				shopUnit2.howToget = charInfo2.howToGet;
-				if (this._sp.IfCharOpened(charInfo2.name) || this._uiController.debugOpenAllChars)
+				shopUnit.icon = charInfo.shopSprite;
+				shopUnit.globalIndex = j;
+				shopUnit.howToget = charInfo.howToGet;
+				if (this._sp.IfCharOpened(charInfo.name) || this._uiController.debugOpenAllChars)
 				{
-					shopUnit2.Opened = true;
+					shopUnit.Opened = true;
 				}
 				if (this._sp.CurrentCharIndex == j)
 				{
-					shopUnit2.Current = true;
-					shopUnit2.Selected = true;
+					shopUnit.Current = true;
+					shopUnit.Selected = true;
 					this._selectedUnitGlobalIndex = j;
 				}
-				shopUnit2.UpdateUnit();
+				shopUnit.UpdateUnit();
 			}
 		}
 		this._prepared = true;
@@ -380,16 +379,16 @@ public class SkinsShopController : MonoBehaviour
 			// Kill any running slide first so two tweens never write the scroll position at once.
 			this._moveAction.Kill(false);
 		}
-		float num = 0.5f;
+		float groupStep = 0.5f;
 		// Three pages map to normalized positions 0, 0.5 and 1; containerIndex must stay in 0..2
 		// or the position leaves the scroll range.
-		float num2 = (float)containerIndex * num;
+		float position = containerIndex * groupStep;
 		if (quick)
 		{
-			this._scrollRect.horizontalNormalizedPosition = num2;
+			this._scrollRect.horizontalNormalizedPosition = position;
 			return;
 		}
-		this._moveAction = DOVirtual.Float(this._scrollRect.horizontalNormalizedPosition, num2, this._timeToJustify, delegate(float value)
+		this._moveAction = DOVirtual.Float(this._scrollRect.horizontalNormalizedPosition, position, this._timeToJustify, delegate(float value)
 		{
 			this._scrollRect.horizontalNormalizedPosition = value;
 		}).SetEase(this._justifyEase);
@@ -444,21 +443,20 @@ public class SkinsShopController : MonoBehaviour
 
 	private int GetGroupIndexFromPos(Vector2 pos)
 	{
-		float num = 0.5f;
+		float groupStep = 0.5f;
 		// Each page sits at a multiple of 0.5 in normalized scroll position, so the boundaries lie
 		// halfway between, at 0.25 and 0.75.
-		if (pos.x <= num / 2f)
+		if (pos.x <= groupStep / 2f)
 		{
 			return 0;
 		}
-		if (pos.x > 1f - num / 2f)
+		if (pos.x > 1f - groupStep / 2f)
 		{
 			return 2;
 		}
 		// Middle band: anything between 0.25 and 0.75 maps here. Example: x = 0.6 gives (0.6 -
 		// 0.25) / 0.5 = 0.7, truncated to 0, plus 1 = page 1.
-		int num2 = (int)((pos.x - num / 2f) / num);
-		return num2 + 1;
+		return (int)((pos.x - groupStep / 2f) / groupStep) + 1;
 	}
 
 	[SerializeField]
