@@ -514,18 +514,18 @@ public class StatePersister : MonoBehaviour {
     {
         get
         {
-            int[] array;
+            int[] values;
             if (RemoteSettings.HasKey("ShopValues"))
             {
                 string jsonArrayString = RemoteSettings.GetString("ShopValues");
-                SimpleJSON.JSONArray a = SimpleJSON.JSON.Parse(jsonArrayString).AsArray;
-                array = new int[a.Count];
-                for (int i = 0; i < a.Count; i++)
-                    array[i] = a[i].AsInt;
+                SimpleJSON.JSONArray jsonArray = SimpleJSON.JSON.Parse(jsonArrayString).AsArray;
+                values = new int[jsonArray.Count];
+                for (int i = 0; i < jsonArray.Count; i++)
+                    values[i] = jsonArray[i].AsInt;
             }
             else
-                array = Constants.kShopValuesDefaultValue;
-            return array;
+                values = Constants.kShopValuesDefaultValue;
+            return values;
         }
     }
 
@@ -533,19 +533,19 @@ public class StatePersister : MonoBehaviour {
     {
         get
         {
-            int[] array;
+            int[] values;
             if (RemoteSettings.HasKey("GiftValues"))
             {
                 string jsonArrayString = RemoteSettings.GetString("GiftValues");
-                SimpleJSON.JSONArray a = SimpleJSON.JSON.Parse(jsonArrayString).AsArray;
-                array = new int[a.Count];
-                for (int i = 0; i < a.Count; i++)
-                    array[i] = a[i].AsInt;
+                SimpleJSON.JSONArray jsonArray = SimpleJSON.JSON.Parse(jsonArrayString).AsArray;
+                values = new int[jsonArray.Count];
+                for (int i = 0; i < jsonArray.Count; i++)
+                    values[i] = jsonArray[i].AsInt;
             }
             else
-                array = Constants.kGiftValuesDefaultValue;
+                values = Constants.kGiftValuesDefaultValue;
 
-            return array;
+            return values;
         }
     }
 
@@ -553,19 +553,19 @@ public class StatePersister : MonoBehaviour {
     {
         get
         {
-            int[] array;
+            int[] values;
             if (RemoteSettings.HasKey("NotificationHours"))
             {
                 string jsonArrayString = RemoteSettings.GetString("NotificationHours");
-                SimpleJSON.JSONArray a = SimpleJSON.JSON.Parse(jsonArrayString).AsArray;
-                array = new int[a.Count];
-                for (int i = 0; i < a.Count; i++)
-                    array[i] = a[i].AsInt;
+                SimpleJSON.JSONArray jsonArray = SimpleJSON.JSON.Parse(jsonArrayString).AsArray;
+                values = new int[jsonArray.Count];
+                for (int i = 0; i < jsonArray.Count; i++)
+                    values[i] = jsonArray[i].AsInt;
             }
             else
-                array = Constants.kNotificationHoursDefaultValue;
+                values = Constants.kNotificationHoursDefaultValue;
 
-            return array;
+            return values;
         }
     }
 
