@@ -696,14 +696,14 @@ public class StartUIController : MonoBehaviour
         // limited to 24.
         _timeToGiftInt = time < 0 ? 0 : time;
 
-        int local = _timeToGiftInt;
-        int hours = local / 3600;
+        int remaining = _timeToGiftInt;
+        int hours = remaining / 3600;
 
-        local %= 3600;
-        int minuts = local / 60;
+        remaining %= 3600;
+        int minuts = remaining / 60;
 
-        local %= 60;
-        int seconds = local;
+        remaining %= 60;
+        int seconds = remaining;
 
         _giftButtonTimeText.text = (hours < 10 ? "0" : "") + hours + ":"
                                                             + (minuts < 10 ? "0" : "") + minuts + ":"
@@ -862,13 +862,13 @@ public class StartUIController : MonoBehaviour
 
         if (!_sp.KlichnikShowedForCoins)
         {
-            bool temp = CanBuyCharsForCoins(_sp.TotalCoins);
+            bool canBuy = CanBuyCharsForCoins(_sp.TotalCoins);
             if (!_sp.MustShowKlichnikForChar)
             {
-                skinNotifNode.SetActive(temp);
+                skinNotifNode.SetActive(canBuy);
             }
 
-            _showingKlichnikForCoins = temp;
+            _showingKlichnikForCoins = canBuy;
         }
     }
 
