@@ -83,7 +83,7 @@ public class ReviveController : MonoBehaviour
         }
         _timeLeft -= kAnimationUpdatePeriod;
         // Example: after 1 second, 5 - 1 = 4 left, fill 4 / 5 = 0.8.
-        _circleImage.fillAmount = (float)_timeLeft / kWaitTime;
+        _circleImage.fillAmount = _timeLeft / kWaitTime;
         if(_timeLeft <= 0f)
         {
             NoThanxPressed();

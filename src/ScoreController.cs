@@ -93,8 +93,8 @@ public class ScoreController : MonoBehaviour
 	private void ScaleDown()
 	{
 		// Shrinking back takes 0.1 s no matter what scaleTime is set to.
-		float scaleTime = 0.1f;
+		float scaleDownTime = 0.1f;
 		iTween.StopByName(gameObject, kScaleActionName);
-		iTween.ScaleTo(gameObject, iTween.Hash("name", kScaleActionName, "x", _defScale.x, "y", _defScale.y, "time", scaleTime));
+		iTween.ScaleTo(gameObject, iTween.Hash("name", kScaleActionName, "x", _defScale.x, "y", _defScale.y, "time", scaleDownTime));
 	}
 }
