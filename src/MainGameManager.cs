@@ -465,8 +465,8 @@ public class MainGameManager : MonoBehaviour
         while (sharkType == _prevSharkType && truckPrefabs.Length > 1)
             sharkType = UnityEngine.Random.Range(0, truckPrefabs.Length);
 
-        int startLeft = UnityEngine.Random.Range(0, 2);
-        float _currentSpeed = UnityEngine.Random.Range(minSpeedTime, maxSpeedTime);
+        int startRight = UnityEngine.Random.Range(0, 2);
+        float moveTime = UnityEngine.Random.Range(minSpeedTime, maxSpeedTime);
 
         // The random values are drawn before this check, so a full-lane skip still uses up random
         // numbers.
@@ -482,23 +482,23 @@ public class MainGameManager : MonoBehaviour
         GameObject enemyObj = Instantiate(truckPrefabs[sharkType]);
         SetEnemyScriptParametersPongMode(enemyObj, lane);
 
-        Vector3 leftPos = startLeft == 1 ? new Vector3 (upRightSpawnPoint.position.x, y, 0) : new Vector3 (upLeftSpawnPoint.position.x, y, 0);
+        Vector3 startPos = startRight == 1 ? new Vector3 (upRightSpawnPoint.position.x, y, 0) : new Vector3 (upLeftSpawnPoint.position.x, y, 0);
 
         /// invert for left spawn
-        if (startLeft == 0)
-            startLeft = -1;
+        if (startRight == 0)
+            startRight = -1;
 
         // Crossing distance is the spawn width plus one unit; its sign sets direction, so a
         // vehicle from the right moves left and one from the left moves right.
-        float tempWidth = upRightSpawnPoint.position.x - upLeftSpawnPoint.position.x + 1;
+        float crossDistance = upRightSpawnPoint.position.x - upLeftSpawnPoint.position.x + 1;
         
-        tempWidth *= startLeft;
+        crossDistance *= startRight;
 
-        Vector3 rightPos = new Vector3(leftPos.x - tempWidth
-            , leftPos.y
-            , leftPos.z);
+        Vector3 endPos = new Vector3(startPos.x - crossDistance
+            , startPos.y
+            , startPos.z);
 
-        enemyObj.GetComponent<PongEnemyController>().MoveFromTo(leftPos, rightPos, _currentSpeed
+        enemyObj.GetComponent<PongEnemyController>().MoveFromTo(startPos, endPos, moveTime
             , true);
     }
 
