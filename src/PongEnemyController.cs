@@ -76,10 +76,8 @@ public class PongEnemyController : MonoBehaviour
 
         transform.position = fromPoint;
 
-        var action = kMoveActionName;
-
         // The named tween lets FallDown stop this movement with iTween.StopByName.
-        Hashtable ht = iTween.Hash("position", toPoint, "time", moveTime, "easetype", iTween.EaseType.linear, "name", action);
+        Hashtable ht = iTween.Hash("position", toPoint, "time", moveTime, "easetype", iTween.EaseType.linear, "name", kMoveActionName);
 
         iTween.MoveTo(gameObject, ht);
     }

@@ -29,7 +29,7 @@ public class SonarController : MonoBehaviour
 	void Update()
 	{
 		_timeToSonar -= Time.deltaTime;
-		sonarImage.fillAmount = (float)_timeToSonar / sonarPeriodTime;
+		sonarImage.fillAmount = _timeToSonar / sonarPeriodTime;
 		if(_timeToSonar <= 0.0f)
 		{
 			NotifyNeedToSonar();
